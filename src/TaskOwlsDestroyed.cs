@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class TaskOwlsDestroyed : Task {
+    public int m_Required = 0;
+    private int m_Count = 0;
+
+    protected override void Start() {
+        base.Start();
+        // The count is rebuilt from saved progress, rounded to the nearest whole owl.
+        m_Count = Mathf.RoundToInt(m_Progress * m_Required * 0.01f);
+    }
+
+    private void OnEnable() {
+        Messenger.AddListener(gameObject, "DestroyedOwl", OnDestroyedOwl);
+    }
+
+    private void OnDisable() {
+        Messenger.RemoveListener(gameObject, "DestroyedOwl", OnDestroyedOwl);
+    }
+
+    private void OnDestroyedOwl() {
+        if (IsActive() == false) {
+            return;
+        }
+
+        if (m_Count >= m_Required) {
+            return;
+        }
+
+        GoalCountUpdate();
+        m_Count++;
+
+        // Example: 2 of 5 gives 40; with none required the first kill completes.
+        m_Progress = m_Required > 0 ? m_Count * 100.0f / m_Required : 100.0f;
+        Messenger<int, float>.BroadcastToAllListeners("TaskUpdate", ref m_Task, ref m_Progress);
+    }
+}
