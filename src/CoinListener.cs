@@ -19,12 +19,12 @@ public class CoinListener : MonoBehaviour
 		int Coins = 0;
 		// The value is whatever the listeners write into the zero-initialised count; with no
 		// listener it shows 0.
-		Messenger<int>.BroadcastToAllListeners( "GetCoins", ref Coins );
+		Messenger<int>.BroadcastToAllListeners( "GetNuts", ref Coins );
 		m_Coins.Text = Coins.ToString();
 	}
 	
-	void OnEnable()					{ Messenger<int>.AddListener( gameObject, "AddCoins", new Callback<int>( OnAddCoins ) ); }
-	void OnDisable()				{ Messenger<int>.RemoveListener( gameObject, "AddCoins", new Callback<int>( OnAddCoins ) ); }
+	void OnEnable()					{ Messenger<int>.AddListener( gameObject, "AddNuts", new Callback<int>( OnAddCoins ) ); }
+	void OnDisable()				{ Messenger<int>.RemoveListener( gameObject, "AddNuts", new Callback<int>( OnAddCoins ) ); }
 	
 	void OnAddCoins( ref int Coins )
 	{

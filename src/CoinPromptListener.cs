@@ -16,8 +16,8 @@ public class CoinPromptListener : MonoBehaviour
 		m_MyPanelManager = GetComponent<UIPanelManager>();
 	}
 	
-	void OnEnable()					{ Messenger.AddListener( gameObject, "PromptToBuyCoins", new Callback( OnPromptToBuyCoins ) ); }
-	void OnDisable()				{ Messenger.RemoveListener( gameObject, "PromptToBuyCoins", new Callback( OnPromptToBuyCoins ) ); }
+	void OnEnable()					{ Messenger.AddListener( gameObject, "PromptToBuyNuts", new Callback( OnPromptToBuyCoins ) ); }
+	void OnDisable()				{ Messenger.RemoveListener( gameObject, "PromptToBuyNuts", new Callback( OnPromptToBuyCoins ) ); }
 	
 	public void OnGotoPreviousPanel()
 	{

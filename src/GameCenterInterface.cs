@@ -14,6 +14,17 @@ public class GameCenterInterface : MonoBehaviour
      
 	void Start()
 	{
+		m_Achievements = new Dictionary<string, GameCenterAchievementMetadata>();
+		m_PlayerAchievements = new Dictionary<string, GameCenterAchievement>();
+
+		// The metadata handlers are added once the player is authenticated
+		GameCenterManager.playerAuthenticated += OnPlayerAuthenticated;
+		GameCenterManager.achievementsLoaded += OnGetPlayerAchievements;
+		GameCenterManager.loadAchievementsFailed += OnGetPlayerAchievementsFail;
+		GameCenterManager.playerLoggedOut += OnPlayerLoggedOut;
+		GameCenterManager.reportAchievementFinished += OnReportAchievement;
+
+		GameCenterBinding.authenticateLocalPlayer();
 	}
 
     void Awake()
@@ -33,16 +44,17 @@ public class GameCenterInterface : MonoBehaviour
 
     static public void ReportScore(int score, string categoryId)
     {
+        GameCenterBinding.reportScore(score, categoryId);
     }
   
     static public string GetID()
     {
-        return "";
+        return GameCenterBinding.playerIdentifier();
     }
   
     static public string GetAlias()
     {
-        return "";
+        return GameCenterBinding.playerAlias();
     }
 
     static public void ShowLeaderboard()
@@ -62,6 +74,10 @@ public class GameCenterInterface : MonoBehaviour
 
     static public void ShowLeaderboard(GameCenterLeaderboardTimeScope timeScope, string categoryId)
     {
+        if (null == categoryId)
+            GameCenterBinding.showLeaderboardWithTimeScope(timeScope);
+        else
+            GameCenterBinding.showLeaderboardWithTimeScopeAndLeaderboard(timeScope, categoryId);
     }
 
     static public void ReportAchievement(string id)
@@ -70,10 +86,12 @@ public class GameCenterInterface : MonoBehaviour
     }
     static public void ReportAchievement(string id, float progress)
     {
+        GameCenterBinding.reportAchievement(id, progress);
     }
 
     static public void ShowAchievements()
     {
+        GameCenterBinding.showAchievements();
     }
 
     static private void OnPlayerAuthenticated()
@@ -102,8 +120,7 @@ public class GameCenterInterface : MonoBehaviour
     {
         Messenger.BroadcastToAllListeners("PlayerLoggedOut");
 		m_ReceivedPlayerAchievements = false;
-		// m_PlayerAchievements starts null and nothing shown here creates it, so Clear and the
-		// lookups below need it assigned elsewhere first.
+		// m_PlayerAchievements is created in Start.
 		m_PlayerAchievements.Clear();
     }
 

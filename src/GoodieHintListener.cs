@@ -11,18 +11,18 @@ public class GoodieHintListener : MonoBehaviour {
 	// Only kicks off the check, since this class remains dormant for the majority of the game
 	void CheckToShowHint() {
 		int coins = 0;
-		Messenger<int>.BroadcastToAllListeners( "GetCoins", ref coins );
+		Messenger<int>.BroadcastToAllListeners( "GetNuts", ref coins );
 		if( coins > CoinsToShowHint && !PlayedFXBefore && null != m_UseGoodiesHintEffect ) {
 			BasicEffect.PlayEffect( gameObject, m_UseGoodiesHintEffect );
 			PlayedFXBefore = true;
 		}
 	}
 	void OnEnable() {
-		Messenger<int>.AddListener( gameObject, "AddCoins", OnAddCoins );
+		Messenger<int>.AddListener( gameObject, "AddNuts", OnAddCoins );
 		Invoke( "CheckToShowHint", 0.001f );
 	}
 	void OnDisable() {
-		Messenger<int>.RemoveListener( gameObject, "AddCoins", OnAddCoins );
+		Messenger<int>.RemoveListener( gameObject, "AddNuts", OnAddCoins );
 	}
 
 	void OnAddCoins( ref int Coins ) {

@@ -17,7 +17,7 @@ public class HideOnInterstitialAd : MonoBehaviour {
     public void OnDisable()
     {
         Messenger.RemoveListener(gameObject, "HideOnInterstitialAd", OnHideOnInterstitialAd);
-        Messenger.AddListener(gameObject, "ShowAfterInterstitialAd", OnShowAfterInterstitialAd);
+        Messenger.RemoveListener(gameObject, "ShowAfterInterstitialAd", OnShowAfterInterstitialAd);
     }
 
     public void OnHideOnInterstitialAd()

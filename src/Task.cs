@@ -47,7 +47,7 @@ public class Task : MonoBehaviour
     {
         // GoalCountUpdate only goes out for GOAL tasks, and it is skipped when no task has been
         // fetched.
-        if(null != m_FullTask && m_FullTask.type == TaskListener.ETaskType.GOAL)
+        if(null != m_FullTask && m_FullTask.type == TaskListener.STask.ETaskType.GOAL)
         {
             Messenger.BroadcastToAllListeners("GoalCountUpdate");
         }

@@ -29,6 +29,9 @@ public class TaskSystem : MonoBehaviour
 				{
 					MemberInfo.SetValue( NewComponent, MemberInfo.GetValue( Component ) );
 				}
+				// AddComponent ran OnEnable before the fields were set, so it runs again with them
+				((Behaviour)NewComponent).enabled = false;
+				((Behaviour)NewComponent).enabled = true;
 			}
 		}
 	}

@@ -1,0 +1,300 @@
+// Stand-in for the EZ GUI UI kit: the controls, panels and lists the scripts use, with plain behaviour
+// (no meshes or drawing). A host taps a button with OnInput(TAP); panel transitions take 0.3 s game time.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SpriteText : MonoBehaviour
+{
+	public string text = "";
+	public Color color = Opaque();
+	bool m_Hidden;
+
+	public string Text { get { return text; } set { text = value ?? ""; } }
+	public bool Persistent { get; set; }
+	public Camera RenderCamera { get { return Camera.main; } }
+
+	public void Hide(bool tf)
+	{
+		m_Hidden = tf;
+		if (null != renderer) renderer.enabled = !tf;
+	}
+
+	/// <summary>Host call: whether Hide(true) is in force.</summary>
+	public bool IsHidden() { return m_Hidden; }
+
+	public void SetColor(Color c) { color = c; }
+
+	static Color Opaque()
+	{
+		Color c = new Color();
+		c.a = 1.0f;
+		return c;
+	}
+}
+
+public struct POINTER_INFO
+{
+	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, DRAG }
+	public enum POINTER_TYPE { MOUSE, TOUCHPAD, RAY }
+	public INPUT_EVENT evt;
+	public POINTER_TYPE type;
+}
+
+public class UIButton : MonoBehaviour
+{
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = "";
+	public bool persistent;
+	bool m_Hidden;
+
+	public bool controlIsEnabled { get; set; } = true;
+
+	public void Hide(bool tf)
+	{
+		m_Hidden = tf;
+		if (null != renderer) renderer.enabled = !tf;
+	}
+
+	/// <summary>Host call: whether Hide(true) is in force.</summary>
+	public bool IsHidden() { return m_Hidden; }
+
+	public void OnInput(POINTER_INFO ptr) { OnInput(ref ptr); }
+
+	public void OnInput(ref POINTER_INFO ptr)
+	{
+		if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP || !controlIsEnabled || m_Hidden) return;
+		if (null == scriptWithMethodToInvoke || string.IsNullOrEmpty(methodToInvoke)) return;
+		if (!PluginHost.CallByName(scriptWithMethodToInvoke, methodToInvoke))
+			Debug.LogWarning("UIButton " + name + ": no method " + methodToInvoke);
+	}
+}
+
+public class UIProgressBar : MonoBehaviour
+{
+	public bool persistent;
+	float m_Value;
+	public float Value { get { return m_Value; } set { m_Value = System.Math.Clamp(value, 0.0f, 1.0f); } }
+}
+
+public delegate void TransitionCompleteDelegate(UIPanelBase panel, EZTransition transition);
+
+public class EZTransition
+{
+}
+
+public class UIPanelBase : MonoBehaviour
+{
+	const float TransitionTime = 0.3f;
+	static readonly EZTransition s_Transition = new EZTransition();
+
+	/// <summary>Panel number in its UIPanelManager; left below 0 it becomes the child position.</summary>
+	public int index = -1;
+	TransitionCompleteDelegate m_TempDelegates;
+	int m_Transition;
+	bool m_Running;
+
+	public void AddTempTransitionDelegate(TransitionCompleteDelegate del) { m_TempDelegates += del; }
+
+	public void BringIn() { StartTransition(true); }
+
+	public void Dismiss() { StartTransition(false); }
+
+	internal void DismissImmediate()
+	{
+		StartTransition(false);
+		EndTransition();
+	}
+
+	void StartTransition(bool show)
+	{
+		// a transition still running ends first, as a new one replaces it
+		if (m_Running) EndTransition();
+		gameObject.SetActiveRecursively(show);
+		m_Running = true;
+		int transition = ++m_Transition;
+		PluginClock.After(TransitionTime, () =>
+		{
+			if (this != null && m_Running && transition == m_Transition) EndTransition();
+		});
+	}
+
+	void EndTransition()
+	{
+		m_Running = false;
+		TransitionCompleteDelegate del = m_TempDelegates;
+		m_TempDelegates = null;
+		if (null != del) del(this, s_Transition);
+	}
+}
+
+public class UIPanel : UIPanelBase
+{
+}
+
+public class UIPanelTab : MonoBehaviour
+{
+	public UIPanelManager panelManager;
+	public UIPanel panel;
+	bool m_Value;
+
+	// Selecting the tab brings its panel in through its manager.
+	public bool Value
+	{
+		get { return m_Value; }
+		set
+		{
+			m_Value = value;
+			if (value && null != panelManager && null != panel) panelManager.BringIn(panel.name);
+		}
+	}
+}
+
+public class UIPanelManager : MonoBehaviour
+{
+	public enum MENU_DIRECTION { Forwards, Backwards, Auto, NONE }
+
+	UIPanelBase m_Current;
+	bool m_CurrentKnown;
+
+	/// <summary>The panel brought in last; at first the first active panel child.</summary>
+	public UIPanelBase CurrentPanel
+	{
+		get
+		{
+			if (!m_CurrentKnown)
+			{
+				m_CurrentKnown = true;
+				foreach (UIPanelBase p in Panels())
+				{
+					if (p.gameObject.active) { m_Current = p; break; }
+				}
+			}
+			return m_Current;
+		}
+	}
+
+	/// <summary>Host call: the panels (children carrying a UIPanelBase), in child order.</summary>
+	public List<UIPanelBase> Panels()
+	{
+		List<UIPanelBase> panels = new List<UIPanelBase>();
+		foreach (Transform child in transform)
+		{
+			UIPanelBase p = child.GetComponent<UIPanelBase>();
+			if (null == p) continue;
+			if (p.index < 0) p.index = panels.Count;
+			panels.Add(p);
+		}
+		return panels;
+	}
+
+	void Awake() { Panels(); }
+
+	public void AddChild(GameObject go) { go.transform.parent = transform; }
+
+	public void BringIn(int panelIndex)
+	{
+		BringIn(Panels().Find(p => p.index == panelIndex), "#" + panelIndex);
+	}
+
+	public void BringIn(string panelName)
+	{
+		BringIn(Panels().Find(p => p.name == panelName), panelName);
+	}
+
+	public void BringIn(string panelName, MENU_DIRECTION dir) { BringIn(panelName); }
+
+	void BringIn(UIPanelBase panel, string wanted)
+	{
+		if (null == panel)
+		{
+			Debug.LogWarning("UIPanelManager " + name + ": no panel " + wanted);
+			return;
+		}
+		UIPanelBase current = CurrentPanel;
+		if (null != current && current != panel) current.Dismiss();
+		m_Current = panel;
+		panel.BringIn();
+	}
+
+	public void Dismiss(MENU_DIRECTION dir)
+	{
+		UIPanelBase current = CurrentPanel;
+		m_Current = null;
+		if (null != current) current.Dismiss();
+	}
+
+	public void DismissImmediate()
+	{
+		UIPanelBase current = CurrentPanel;
+		m_Current = null;
+		if (null != current) current.DismissImmediate();
+	}
+}
+
+public interface IUIListObject
+{
+	GameObject gameObject { get; }
+}
+
+public class UIListItemContainer : MonoBehaviour, IUIListObject
+{
+	public void ScanChildren() { }
+}
+
+public class UIScrollList : MonoBehaviour
+{
+	public bool clipWhenMoving;
+	readonly List<IUIListObject> m_Items = new List<IUIListObject>();
+
+	/// <summary>Host call: the items made by CreateItem, in order.</summary>
+	public List<IUIListObject> Items { get { return m_Items; } }
+	public float ScrollPosition { get; private set; }
+
+	public IUIListObject CreateItem(GameObject prefab)
+	{
+		GameObject clone = (GameObject)Instantiate(prefab);
+		clone.transform.parent = transform;
+		IUIListObject item = null;
+		foreach (MonoBehaviour script in clone.GetComponents<MonoBehaviour>())
+		{
+			item = script as IUIListObject;
+			if (null != item) break;
+		}
+		if (null == item) item = clone.AddComponent<UIListItemContainer>();
+		m_Items.Add(item);
+		return item;
+	}
+
+	public void ClearList(bool destroy)
+	{
+		foreach (IUIListObject item in m_Items)
+		{
+			if (null == (item as Object)) continue;
+			if (destroy) Destroy(item.gameObject);
+			else item.gameObject.transform.parent = null;
+		}
+		m_Items.Clear();
+	}
+
+	public void CalcClippingRect() { }
+
+	public void ScrollListTo(float pos) { ScrollPosition = pos; }
+}
+
+public class UIManager : MonoBehaviour
+{
+	/// <summary>Host/test flag: what DidPointerHitUI answers (false unless set).</summary>
+	public static bool PointerHitUI;
+	static UIManager s_Instance;
+
+	public static UIManager instance
+	{
+		get
+		{
+			if (null == s_Instance) s_Instance = new GameObject("UIManager").AddComponent<UIManager>();
+			return s_Instance;
+		}
+	}
+
+	public bool DidPointerHitUI(int id) { return PointerHitUI; }
+}
