@@ -16,7 +16,7 @@ public class SpriteText : MonoBehaviour
 	public void Hide(bool tf)
 	{
 		m_Hidden = tf;
-		if (null != renderer) renderer.enabled = !tf;
+		UIPanelBase.SetHidden(renderer, this, tf);
 	}
 
 	/// <summary>Host call: whether Hide(true) is in force.</summary>
@@ -52,7 +52,7 @@ public class UIButton : MonoBehaviour
 	public void Hide(bool tf)
 	{
 		m_Hidden = tf;
-		if (null != renderer) renderer.enabled = !tf;
+		UIPanelBase.SetHidden(renderer, this, tf);
 	}
 
 	/// <summary>Host call: whether Hide(true) is in force.</summary>
@@ -86,12 +86,30 @@ public class UIPanelBase : MonoBehaviour
 {
 	const float TransitionTime = 0.3f;
 	static readonly EZTransition s_Transition = new EZTransition();
+	// Who hides each renderer (a control's Hide, dismissed panels around it); it draws when nobody does.
+	static readonly Dictionary<Renderer, HashSet<object>> s_HiddenBy = new Dictionary<Renderer, HashSet<object>>();
 
 	/// <summary>Panel number in its UIPanelManager; left below 0 it becomes the child position.</summary>
 	public int index = -1;
 	TransitionCompleteDelegate m_TempDelegates;
 	int m_Transition;
 	bool m_Running;
+	bool m_Dismissed;
+	readonly List<Renderer> m_HiddenRenderers = new List<Renderer>();
+
+	internal static void SetHidden(Renderer r, object by, bool hidden)
+	{
+		if (null == r) return;
+		HashSet<object> set;
+		if (!s_HiddenBy.TryGetValue(r, out set)) s_HiddenBy[r] = set = new HashSet<object>();
+		if (hidden) set.Add(by); else set.Remove(by);
+		r.enabled = 0 == set.Count;
+	}
+
+	internal static void ClearHidden() { s_HiddenBy.Clear(); }
+
+	/// <summary>Host call: brought in and not dismissed since (a dismissed panel stays active, off screen).</summary>
+	public bool IsShown() { return gameObject.active && !m_Dismissed; }
 
 	public void AddTempTransitionDelegate(TransitionCompleteDelegate del) { m_TempDelegates += del; }
 
@@ -99,7 +117,8 @@ public class UIPanelBase : MonoBehaviour
 
 	public void Dismiss() { StartTransition(false); }
 
-	internal void DismissImmediate()
+	/// <summary>Dismissed at once (also how a scene saves a panel that is not brought in yet).</summary>
+	public void DismissImmediate()
 	{
 		StartTransition(false);
 		EndTransition();
@@ -109,13 +128,33 @@ public class UIPanelBase : MonoBehaviour
 	{
 		// a transition still running ends first, as a new one replaces it
 		if (m_Running) EndTransition();
-		gameObject.SetActiveRecursively(show);
+		m_Dismissed = !show;
+		if (show)
+		{
+			if (!gameObject.active) gameObject.SetActiveRecursively(true);
+			foreach (Renderer r in m_HiddenRenderers) SetHidden(r, this, false);
+			m_HiddenRenderers.Clear();
+		}
+		else HideRenderers();
 		m_Running = true;
 		int transition = ++m_Transition;
 		PluginClock.After(TransitionTime, () =>
 		{
 			if (this != null && m_Running && transition == m_Transition) EndTransition();
 		});
+	}
+
+	// what appears inside a dismissed panel later (list items, activated children) stays off screen too
+	void LateUpdate() { if (m_Dismissed) HideRenderers(); }
+
+	void HideRenderers()
+	{
+		foreach (Renderer r in GetComponentsInChildren<Renderer>())
+		{
+			if (m_HiddenRenderers.Contains(r)) continue;
+			m_HiddenRenderers.Add(r);
+			SetHidden(r, this, true);
+		}
 	}
 
 	void EndTransition()
@@ -144,7 +183,7 @@ public class UIPanelTab : MonoBehaviour
 		set
 		{
 			m_Value = value;
-			if (value && null != panelManager && null != panel) panelManager.BringIn(panel.name);
+			if (value && null != panelManager && null != panel) panelManager.Show(panel, panel.name);
 		}
 	}
 }
@@ -166,7 +205,7 @@ public class UIPanelManager : MonoBehaviour
 				m_CurrentKnown = true;
 				foreach (UIPanelBase p in Panels())
 				{
-					if (p.gameObject.active) { m_Current = p; break; }
+					if (p.IsShown()) { m_Current = p; break; }
 				}
 			}
 			return m_Current;
@@ -189,21 +228,28 @@ public class UIPanelManager : MonoBehaviour
 
 	void Awake() { Panels(); }
 
+	// panels other than the first one brought in start off screen
+	void Start()
+	{
+		UIPanelBase current = CurrentPanel;
+		foreach (UIPanelBase p in Panels()) if (p != current && p.IsShown()) p.DismissImmediate();
+	}
+
 	public void AddChild(GameObject go) { go.transform.parent = transform; }
 
 	public void BringIn(int panelIndex)
 	{
-		BringIn(Panels().Find(p => p.index == panelIndex), "#" + panelIndex);
+		Show(Panels().Find(p => p.index == panelIndex), "#" + panelIndex);
 	}
 
 	public void BringIn(string panelName)
 	{
-		BringIn(Panels().Find(p => p.name == panelName), panelName);
+		Show(Panels().Find(p => p.name == panelName), panelName);
 	}
 
 	public void BringIn(string panelName, MENU_DIRECTION dir) { BringIn(panelName); }
 
-	void BringIn(UIPanelBase panel, string wanted)
+	internal void Show(UIPanelBase panel, string wanted)
 	{
 		if (null == panel)
 		{

@@ -12,6 +12,7 @@ public static class PluginHost
 	{
 		PluginClock.Clear();
 		UIManager.PointerHitUI = false;
+		UIPanelBase.ClearHidden();
 		FlurryAndroid.Reset();
 		MobclixAndroid.Reset();
 		EtceteraAndroid.Reset();

@@ -178,8 +178,6 @@ public class GameCenterAchievementMetadata
 
 public class GameCenterPlayer
 {
-	public string playerId;
-	public string alias;
 }
 
 public enum GameCenterLeaderboardTimeScope { Today, Week, AllTime }
@@ -188,7 +186,6 @@ public static class GameCenterManager
 {
 	public static event Action playerAuthenticated;
 	public static event Action playerLoggedOut;
-	public static event Action<List<GameCenterPlayer>> playerDataLoaded;
 	public static event Action<List<GameCenterAchievement>> achievementsLoaded;
 	public static event Action<string> loadAchievementsFailed;
 	public static event Action<List<GameCenterAchievementMetadata>> achievementMetadataLoaded;
@@ -198,7 +195,6 @@ public static class GameCenterManager
 	internal static void Reset()
 	{
 		playerAuthenticated = playerLoggedOut = null;
-		playerDataLoaded = null;
 		achievementsLoaded = null;
 		loadAchievementsFailed = retrieveAchievementMetadataFailed = reportAchievementFinished = null;
 		achievementMetadataLoaded = null;
