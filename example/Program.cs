@@ -141,9 +141,8 @@ public static class Program
 	// (a dismissed panel hides what it holds), and panels that are brought in
 	static List<GameObject> Visible()
 	{
-		return Host.SceneObjects.Where(go => go.active && Shown(go.transform.parent)
-			&& (null == go.GetComponent<Renderer>() || go.GetComponent<Renderer>().enabled)
-			&& (null == go.GetComponent<UIPanelBase>() || go.GetComponent<UIPanelBase>().IsShown())).ToList();
+		return Host.SceneObjects.Where(go => Shown(go.transform)
+			&& (null == go.GetComponent<Renderer>() || go.GetComponent<Renderer>().enabled)).ToList();
 	}
 
 	static bool Shown(Transform t)
@@ -194,9 +193,9 @@ public static class Program
 	// Panels first, then the list entries and panels inside them
 	static void ShowLines(Transform t, Dictionary<GameObject, List<string>> lines)
 	{
-		if (!t.gameObject.active) return;
+		if (!Shown(t)) return;
 		List<string> l;
-		bool panel = null != t.GetComponent<UIPanelBase>() && t.GetComponent<UIPanelBase>().IsShown();
+		bool panel = null != t.GetComponent<UIPanelBase>();
 		if (lines.TryGetValue(t.gameObject, out l) || panel)
 		{
 			string text = null == l ? "" : string.Join("  ", l);
