@@ -583,11 +583,11 @@ public static class Scenes
 		Text("Keyboard-Hint", null, "Arrow keys steer").gameObject.AddComponent<PlatformExcluder>().m_ExcludeFromPlatforms =
 			new[] { PlatformExcluder.Platforms.UNITY_ANDROID, PlatformExcluder.Platforms.UNITY_IPHONE };
 
-		// Always on screen except under an ad
+		// Always on screen; its top bar hides under an ad
 		GameObject overlay = Obj("HUD-Overlay", null);
-		GameObject rank = Text("Rank-Label", overlay.transform, "").gameObject;
-		Add<CurrentRankListener>(rank);
-		Add<HideOnInterstitialAd>(overlay).m_ObjectsToHide = new[] { rank };
+		Add<CurrentRankListener>(Text("Rank-Label", overlay.transform, "").gameObject);
+		GameObject topBar = Text("Top-Bar", overlay.transform, "~ ~ ~").gameObject;
+		Add<HideOnInterstitialAd>(overlay).m_ObjectsToHide = new[] { topBar };
 
 		Dismissed(now);
 	}
@@ -681,7 +681,9 @@ public static class Scenes
 		GameObject badge = Obj("Version-Badge", null, typeof(Persistent));
 		Add<VersionNumberListener>(Text("Version-Label", badge.transform, "").gameObject);
 
-		Dismissed(confirmNuts, confirmOther, needNuts, notConnected, goodies, loading);
+		Dismissed(confirmNuts, confirmOther, needNuts, notConnected, loading);
+		// the shop and its pages switch off when dismissed, so each opening refreshes them
+		foreach (UIPanel p in new[] { goodies, upgrades, outfits, moreNuts, stats, prompt, error }) p.deactivateAllOnDismiss = true;
 	}
 
 	static UIPanel StorePage(string name, Transform parent, GameObject entry, params int[] options)

@@ -143,15 +143,15 @@ public class UIGaugeTime : UIGaugeNumber
                 if (m_CooldownMode)
                 {
                     // Only the largest unit is shown: 90 s gives 01m, 45 s gives :45.
-                    if (RemainingTime.Minutes <= 0)
+                    if (RemainingTime.TotalMinutes < 1)
                     {
                         m_SpriteText.Text = String.Format(":{0:" + m_FormatString + "}", RemainingTime.Seconds);
                     }
-                    else if (RemainingTime.Hours <= 0)
+                    else if (RemainingTime.TotalHours < 1)
                     {
                         m_SpriteText.Text = String.Format("{0:" + m_FormatString + "}m", RemainingTime.Minutes);
                     }
-                    else if (RemainingTime.Days <= 0)
+                    else if (RemainingTime.TotalDays < 1)
                     {
                         m_SpriteText.Text = String.Format("{0:" + m_FormatString + "}h", RemainingTime.Hours);
                     }

@@ -91,6 +91,8 @@ public class UIPanelBase : MonoBehaviour
 
 	/// <summary>Panel number in its UIPanelManager; left below 0 it becomes the child position.</summary>
 	public int index = -1;
+	/// <summary>Scene setting: a dismissed panel switches its objects off (else it stays active, off screen).</summary>
+	public bool deactivateAllOnDismiss;
 	TransitionCompleteDelegate m_TempDelegates;
 	int m_Transition;
 	bool m_Running;
@@ -131,7 +133,15 @@ public class UIPanelBase : MonoBehaviour
 		m_Dismissed = !show;
 		if (show)
 		{
-			if (!gameObject.active) gameObject.SetActiveRecursively(true);
+			if (!gameObject.active)
+			{
+				gameObject.SetActiveRecursively(true);
+				// panels inside that are dismissed stay switched off
+				foreach (UIPanelBase inner in GetComponentsInChildren<UIPanelBase>())
+				{
+					if (inner != this && inner.m_Dismissed && inner.deactivateAllOnDismiss) inner.gameObject.SetActiveRecursively(false);
+				}
+			}
 			foreach (Renderer r in m_HiddenRenderers) SetHidden(r, this, false);
 			m_HiddenRenderers.Clear();
 		}
@@ -160,6 +170,7 @@ public class UIPanelBase : MonoBehaviour
 	void EndTransition()
 	{
 		m_Running = false;
+		if (m_Dismissed && deactivateAllOnDismiss) gameObject.SetActiveRecursively(false);
 		TransitionCompleteDelegate del = m_TempDelegates;
 		m_TempDelegates = null;
 		if (null != del) del(this, s_Transition);
@@ -235,7 +246,13 @@ public class UIPanelManager : MonoBehaviour
 		foreach (UIPanelBase p in Panels()) if (p != current && p.IsShown()) p.DismissImmediate();
 	}
 
-	public void AddChild(GameObject go) { go.transform.parent = transform; }
+	// a panel added is off screen until brought in
+	public void AddChild(GameObject go)
+	{
+		go.transform.parent = transform;
+		UIPanelBase panel = go.GetComponent<UIPanelBase>();
+		if (null != panel && panel != CurrentPanel && panel.IsShown()) panel.DismissImmediate();
+	}
 
 	public void BringIn(int panelIndex)
 	{
