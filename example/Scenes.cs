@@ -13,6 +13,9 @@ public static class Scenes
 	public const string UI = "Main-UI";		// GameManager.m_UIScene
 	public const string Shop = "Shop-UI";		// GameManager.m_UIGoodiesScene
 
+	/// <summary>Where the install conversion is posted: a server on this machine (none listens by default).</summary>
+	public static string ConversionUrl = "http://localhost:8399/a/conversion?hid={0}&app={1}&event=Purchase&date={2}";
+
 	static Dictionary<FieldInfo, object> s_StartStatics;
 
 	// ---------------------------------------------------------------- host settings
@@ -245,6 +248,7 @@ public static class Scenes
 		Add<GameCenterInterface>(Obj("GameCenter", null));
 		JumptapManager jt = Add<JumptapManager>(Obj("Jumptap", null));
 		jt.m_ApplicationID = "com.example.bounce";
+		jt.m_URL = ConversionUrl;
 		RateThisApp rate = Add<RateThisApp>(Obj("RateThisApp", null));
 		rate.m_AutoPopupOnLaunchCounter = true;
 		rate.m_LaunchesBeforePopup = 3;

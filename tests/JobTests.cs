@@ -512,11 +512,31 @@ public class JobTests : World
 		Assert.NotNull(Go("Jumptap"));		// not tracked yet: posted again
 		Assert.Equal(firstRun, PlayerPrefs.GetString("FirstRunDate"));
 		Assert.Null(EtceteraAndroid.OpenAlert);
-		PlayerPrefs.SetInt("PurchaseTracked", 1);
+		// a conversion server on this machine answers: the post succeeds and is not made again
+		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		string url = Scenes.ConversionUrl;
+		using (System.Net.HttpListener server = new System.Net.HttpListener())
+		{
+			server.Prefixes.Add("http://localhost:" + port + "/");
+			server.Start();
+			Scenes.ConversionUrl = "http://localhost:" + port + "/a/conversion?hid={0}&app={1}&event=Purchase&date={2}";
+			Launch();
+			Play(0.1f);
+			System.Threading.Tasks.Task<System.Net.HttpListenerContext> asked = server.GetContextAsync();
+			Assert.True(asked.Wait(5000));
+			Assert.Contains("event=Purchase&date=" + firstRun, asked.Result.Request.Url.Query);
+			asked.Result.Response.Close();
+			for (int i = 0; i < 100 && 0 == PlayerPrefs.GetInt("PurchaseTracked"); ++i) { System.Threading.Thread.Sleep(20); Host.Advance(0.5f); }
+			Scenes.ConversionUrl = url;
+		}
+		Assert.Equal(1, PlayerPrefs.GetInt("PurchaseTracked"));
 		Launch();
 		Play(1f);
 		Assert.Null(Go("Jumptap"));
-		Assert.NotNull(EtceteraAndroid.OpenAlert);		// third launch: the rate prompt
+		Assert.NotNull(EtceteraAndroid.OpenAlert);		// from the third launch on: the rate prompt
 		EtceteraAndroid.AnswerAlert("Rate Now!");
 		Assert.Contains(Go("RateThisApp").GetComponent<RateThisApp>().m_AndroidURI, Host.OpenedUrls);
 		Launch();
