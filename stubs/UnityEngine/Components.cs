@@ -195,11 +195,6 @@ namespace UnityEngine
 
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_Scales[propertyName] = scale; }
 
-		public float GetFloat(string propertyName)
-		{
-			float v;
-			return m_Floats.TryGetValue(propertyName, out v) ? v : 0f;
-		}
 
 		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
 	}

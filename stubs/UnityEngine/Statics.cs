@@ -69,8 +69,6 @@ namespace UnityEngine
 		public static int touchCount { get { return s_Touching ? 1 : 0; } }
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-		public static bool GetKey(KeyCode key) { return s_KeysDown.ContainsKey(key); }
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			int frame;
@@ -257,14 +255,6 @@ namespace UnityEngine
 			return s_Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object v;
-			return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
 		public static string GetString(string key) { return GetString(key, ""); }
 
 		public static string GetString(string key, string defaultValue)
@@ -274,7 +264,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { s_Values[key] = value; }
-		public static void SetFloat(string key, float value) { s_Values[key] = value; }
 		public static void SetString(string key, string value) { s_Values[key] = value ?? ""; }
 
 		public static void Save()
@@ -284,8 +273,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in s_Values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
+				string type = kv.Value is int ? "i" : "s";
+				string value = kv.Value.ToString();
 				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(value)).Append('\n');
 			}
 			string dir = Path.GetDirectoryName(Path.GetFullPath(file));
@@ -302,7 +291,6 @@ namespace UnityEngine
 				if (parts.Length != 3) continue;
 				string key = Unescape(parts[1]), value = Unescape(parts[2]);
 				if (parts[0] == "i") { int i; if (int.TryParse(value, out i)) s_Values[key] = i; }
-				else if (parts[0] == "f") { float f; if (float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f)) s_Values[key] = f; }
 				else s_Values[key] = value;
 			}
 		}
