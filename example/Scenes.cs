@@ -247,12 +247,12 @@ public static class Scenes
 		of._AppName = "Downhill";
 		Add<GameCenterInterface>(Obj("GameCenter", null));
 		JumptapManager jt = Add<JumptapManager>(Obj("Jumptap", null));
-		jt.m_ApplicationID = "com.example.bounce";
+		jt.m_ApplicationID = "com.example.downhill";
 		jt.m_URL = ConversionUrl;
 		RateThisApp rate = Add<RateThisApp>(Obj("RateThisApp", null));
 		rate.m_AutoPopupOnLaunchCounter = true;
 		rate.m_LaunchesBeforePopup = 3;
-		Add<PlatformExtraInfo>(Obj("PlatformInfo", null)).m_BundleID = "com.example.bounce";
+		Add<PlatformExtraInfo>(Obj("PlatformInfo", null)).m_BundleID = "com.example.downhill";
 		Add<VersionNumber>(Obj("Version", null)).versionString = "1.2.0";
 		GameObject mixer = Obj("AudioMixer", null, typeof(AudioMixer));
 		AudioMix gameOverMix = Add<AudioMix>(Obj("Mix-GameOver", mixer.transform));

@@ -561,7 +561,7 @@ public class JobTests : World
 		GameObject android = Make<PlatformExcluder>(p => p.m_ExcludeFromPlatforms = new[] { PlatformExcluder.Platforms.UNITY_ANDROID }).gameObject;
 		GameObject other = Make<PlatformExcluder>(p => p.m_ExcludeFromPlatforms = new[] { PlatformExcluder.Platforms.UNITY_IPHONE }).gameObject;
 		Assert.False(PlatformExtraInfo.IsAmazonStore());
-		Make<PlatformExtraInfo>(p => p.m_BundleID = "com.example.bounce.am");
+		Make<PlatformExtraInfo>(p => p.m_BundleID = "com.example.downhill.am");
 		Host.Frame();
 		Assert.True(null == android && null != other);
 		Assert.True(PlatformExtraInfo.IsAmazonStore());
