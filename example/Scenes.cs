@@ -389,7 +389,7 @@ public static class Scenes
 		return w;
 	}
 
-	static PlayerRankListener.SRank Rank(string name, int score, int nuts, int option)
+	public static PlayerRankListener.SRank Rank(string name, int score, int nuts, int option)
 	{
 		PlayerRankListener.SRank r = new PlayerRankListener.SRank();
 		r.name = name;

@@ -64,19 +64,9 @@ public class GoodiesTests : World
 		Assert.Equal(0, Ask<int>("GetSkin"));
 	}
 
-	static PlayerRankListener.SRank Rank(string name, int score, int nuts, int option)
-	{
-		PlayerRankListener.SRank r = new PlayerRankListener.SRank();
-		r.name = name;
-		r.requiredScore = score;
-		r.rewardNuts = nuts;
-		r.rewardOptionID = option;
-		return r;
-	}
-
 	static PlayerRankListener Ranks()
 	{
-		return Make<PlayerRankListener>(p => p._ranks = new[] { Rank("A", 2, 10, 0), Rank("B", 3, 20, 111), Rank("C", 5, 0, 0) });
+		return Make<PlayerRankListener>(p => p._ranks = new[] { Scenes.Rank("A", 2, 10, 0), Scenes.Rank("B", 3, 20, 111), Scenes.Rank("C", 5, 0, 0) });
 	}
 
 	[Theory]

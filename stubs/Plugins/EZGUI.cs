@@ -201,7 +201,7 @@ public class UIPanelTab : MonoBehaviour
 
 public class UIPanelManager : MonoBehaviour
 {
-	public enum MENU_DIRECTION { Forwards, Backwards, Auto, NONE }
+	public enum MENU_DIRECTION { Forwards, NONE }
 
 	UIPanelBase m_Current;
 	bool m_CurrentKnown;
@@ -223,8 +223,8 @@ public class UIPanelManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>Host call: the panels (children carrying a UIPanelBase), in child order.</summary>
-	public List<UIPanelBase> Panels()
+	// the panels (children carrying a UIPanelBase), in child order
+	List<UIPanelBase> Panels()
 	{
 		List<UIPanelBase> panels = new List<UIPanelBase>();
 		foreach (Transform child in transform)
@@ -311,7 +311,6 @@ public class UIScrollList : MonoBehaviour
 
 	/// <summary>Host call: the items made by CreateItem, in order.</summary>
 	public List<IUIListObject> Items { get { return m_Items; } }
-	public float ScrollPosition { get; private set; }
 
 	public IUIListObject CreateItem(GameObject prefab)
 	{
@@ -341,13 +340,11 @@ public class UIScrollList : MonoBehaviour
 
 	public void CalcClippingRect() { }
 
-	public void ScrollListTo(float pos) { ScrollPosition = pos; }
+	public void ScrollListTo(float pos) { }
 }
 
 public class UIManager : MonoBehaviour
 {
-	/// <summary>Host/test flag: what DidPointerHitUI answers (false unless set).</summary>
-	public static bool PointerHitUI;
 	static UIManager s_Instance;
 
 	public static UIManager instance
@@ -359,5 +356,6 @@ public class UIManager : MonoBehaviour
 		}
 	}
 
-	public bool DidPointerHitUI(int id) { return PointerHitUI; }
+	// nothing is drawn here, so a pointer never lands on a control
+	public bool DidPointerHitUI(int id) { return false; }
 }

@@ -11,7 +11,6 @@ public static class PluginHost
 	public static void Reset()
 	{
 		PluginClock.Clear();
-		UIManager.PointerHitUI = false;
 		UIPanelBase.ClearHidden();
 		FlurryAndroid.Reset();
 		MobclixAndroid.Reset();

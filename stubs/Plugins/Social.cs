@@ -241,8 +241,6 @@ public static class GameCenterBinding
 		PluginClock.After(0.0f, GameCenterManager.Authenticated);
 	}
 
-	public static bool isPlayerAuthenticated() { return s_Authenticated; }
-
 	public static string playerIdentifier() { return s_Authenticated ? "G:0001" : ""; }
 
 	public static string playerAlias() { return s_Authenticated ? "LocalPlayer" : ""; }

@@ -15,7 +15,6 @@ public class StoreKitProduct
 public class StoreKitTransaction
 {
 	public string productIdentifier;
-	public int quantity;
 }
 
 public static class StoreKitManager
@@ -66,7 +65,7 @@ public static class StoreKitBinding
 		PluginClock.After(AnswerTime, () =>
 		{
 			if (approved)
-				StoreKitManager.Succeeded(new StoreKitTransaction { productIdentifier = productIdentifier, quantity = quantity });
+				StoreKitManager.Succeeded(new StoreKitTransaction { productIdentifier = productIdentifier });
 			else
 				StoreKitManager.Failed("Unable to connect to the store (not paid)");
 		});

@@ -176,9 +176,6 @@ namespace UnityEngine
 
 		public Color color { get; set; } = Color.white;
 
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
 		public Vector2 GetTextureOffset(string propertyName)
 		{
 			Vector2 v;
@@ -195,14 +192,12 @@ namespace UnityEngine
 
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_Scales[propertyName] = scale; }
 
-
 		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
 	}
 
 	public class Camera : Behaviour
 	{
 		public float fov { get; set; } = 60f;
-		public float fieldOfView { get { return fov; } set { fov = value; } }
 
 		public static Camera main
 		{
@@ -329,7 +324,6 @@ namespace UnityEngine
 
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool playAutomatically { get; set; }
 
 		public AnimationState this[string name]
 		{
@@ -429,7 +423,6 @@ namespace UnityEngine
 			foreach (AnimationState st in s.m_States) m_States.Add(st.Copy());
 			clip = s.clip;
 			wrapMode = s.wrapMode;
-			playAutomatically = s.playAutomatically;
 		}
 	}
 
@@ -449,6 +442,5 @@ namespace UnityEngine
 		internal string m_Text;
 
 		public string text { get { return m_Text; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
 	}
 }

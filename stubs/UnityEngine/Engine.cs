@@ -217,8 +217,18 @@ namespace UnityEngine
 					mb.m_Live = true;
 					Call(mb, mb.m_Messages.OnEnable);
 				}
-				Animation anim = go.GetComponent<Animation>();
-				if (anim != null && anim.playAutomatically && !anim.isPlaying && go.IsLive) anim.Play();
+			}
+		}
+
+		// OnDisable to the object's scripts that are live
+		static void DisableScripts(GameObject go)
+		{
+			foreach (Component c in go.m_Components.ToArray())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (ReferenceEquals(mb, null) || !mb.m_Live) continue;
+				mb.m_Live = false;
+				Call(mb, mb.m_Messages.OnDisable);
 			}
 		}
 
@@ -227,14 +237,7 @@ namespace UnityEngine
 			HashSet<GameObject> set = new HashSet<GameObject>(objects);
 			foreach (GameObject go in objects)
 			{
-				if (go.IsLive) continue;
-				foreach (Component c in go.m_Components.ToArray())
-				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (ReferenceEquals(mb, null) || !mb.m_Live) continue;
-					mb.m_Live = false;
-					Call(mb, mb.m_Messages.OnDisable);
-				}
+				if (!go.IsLive) DisableScripts(go);
 			}
 			foreach (Coroutine co in s_Coroutines)
 			{
@@ -387,16 +390,7 @@ namespace UnityEngine
 			List<GameObject> all = new List<GameObject>();
 			root.Collect(all);
 			foreach (GameObject go in all) go.m_Dying = true;
-			foreach (GameObject go in all)
-			{
-				foreach (Component c in go.m_Components.ToArray())
-				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (ReferenceEquals(mb, null) || !mb.m_Live) continue;
-					mb.m_Live = false;
-					Call(mb, mb.m_Messages.OnDisable);
-				}
-			}
+			foreach (GameObject go in all) DisableScripts(go);
 			foreach (GameObject go in all)
 			{
 				foreach (Component c in go.m_Components.ToArray())
@@ -466,14 +460,6 @@ namespace UnityEngine
 			s_Coroutines.Add(co);
 			Step(co);
 			return co;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour mb)
-		{
-			foreach (Coroutine co in s_Coroutines)
-			{
-				if (ReferenceEquals(co.m_Owner, mb)) co.m_Done = true;
-			}
 		}
 
 		// Runs the coroutine up to its next yield and records what it waits for.

@@ -11,7 +11,7 @@ namespace UnityEngine
 		static string s_PrefsFile;
 		static string s_ResourcesFolder;
 
-		public static float FrameDelta = 1f / 30f;
+		const float FrameDelta = 1f / 30f;
 
 		// Fresh world for a test (no callbacks run; the prefs file itself is untouched).
 		public static void Reset()
@@ -24,7 +24,6 @@ namespace UnityEngine
 			Screen.Reset();
 			SetLayers("Default", "TransparentFX", "Ignore Raycast", "", "Water");
 			Physics.s_Ignored.Clear();
-			FrameDelta = 1f / 30f;
 		}
 
 		public static string PrefsFile
@@ -95,7 +94,6 @@ namespace UnityEngine
 		public static void SetMouse(Vector3 position, bool buttonDown)
 		{
 			Input.s_MousePosition = position;
-			if (buttonDown && !Input.s_MouseDown) Input.s_MouseDownFrame = Time.s_FrameCount + 1;
 			Input.s_MouseDown = buttonDown;
 		}
 

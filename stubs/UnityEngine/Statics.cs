@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : s_DeltaTime; } }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-		public static int frameCount { get { return s_FrameCount; } }
 	}
 
 	public sealed class Debug
@@ -34,7 +33,6 @@ namespace UnityEngine
 		internal Vector2 m_Position;
 
 		public Vector2 position { get { return m_Position; } }
-		public int fingerId { get { return 0; } }
 	}
 
 	public sealed class Input
@@ -43,7 +41,6 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		internal static Vector3 s_MousePosition;
 		internal static bool s_MouseDown;
-		internal static int s_MouseDownFrame;
 		internal static bool s_Touching;
 		internal static Vector2 s_TouchPosition;
 		internal static Vector3 s_Acceleration;
@@ -76,7 +73,6 @@ namespace UnityEngine
 		}
 
 		public static bool GetMouseButton(int button) { return button == 0 && s_MouseDown; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown && s_MouseDownFrame == Time.s_FrameCount; }
 
 		public static float GetAxisRaw(string axisName)
 		{
@@ -84,7 +80,6 @@ namespace UnityEngine
 			return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
 		}
 
-		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
 		public static Touch GetTouch(int index)
 		{
@@ -245,7 +240,6 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { s_Values.Remove(key); }
-		public static void DeleteAll() { s_Values.Clear(); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 
@@ -342,7 +336,6 @@ namespace UnityEngine
 			return string.IsNullOrEmpty(layerName) ? -1 : i;
 		}
 
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : ""; }
 	}
 
 	public sealed class Physics
@@ -364,10 +357,6 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
 	}

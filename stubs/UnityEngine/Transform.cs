@@ -96,7 +96,6 @@ namespace UnityEngine
 		}
 
 
-		public Transform GetChild(int index) { return m_Children[index]; }
 
 		// Direct child by name; "a/b" walks down the path.
 		public Transform Find(string name)
