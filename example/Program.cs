@@ -115,14 +115,14 @@ public static class Program
 	}
 
 	// A tap on a control the player can see: a tab selects its page, a button runs its action.
-	static void Tap(string name, int n)
+	public static bool Tap(string name, int n)
 	{
 		List<GameObject> found = Visible().Where(go => (go.name == name || go.name == name + "(Clone)")
 			&& (null != go.GetComponent<UIButton>() || null != go.GetComponent<UIPanelTab>())).ToList();
 		if (n < 1 || n > found.Count)
 		{
 			Console.WriteLine("no visible button " + name + (n > 1 ? " #" + n : ""));
-			return;
+			return false;
 		}
 		GameObject target = found[n - 1];
 		UIPanelTab tab = target.GetComponent<UIPanelTab>();
@@ -135,6 +135,7 @@ public static class Program
 			tap.type = POINTER_INFO.POINTER_TYPE.TOUCHPAD;
 			button.OnInput(tap);
 		}
+		return true;
 	}
 
 	// What the player can see: active objects whose parents are active too, drawn unless hidden
@@ -145,7 +146,7 @@ public static class Program
 			&& (null == go.GetComponent<Renderer>() || go.GetComponent<Renderer>().enabled)).ToList();
 	}
 
-	static bool Shown(Transform t)
+	public static bool Shown(Transform t)
 	{
 		return null == t || (t.gameObject.active && (null == t.GetComponent<UIPanelBase>() || t.GetComponent<UIPanelBase>().IsShown()) && Shown(t.parent));
 	}

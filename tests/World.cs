@@ -26,9 +26,6 @@ public abstract class World : IDisposable
 	{
 		if (null != Host.PrefsFile) PlayerPrefs.Save();
 		Scenes.Setup(m_Prefs);		// Host.Reset, PluginHost.Reset, the game's statics as at start, device settings
-		MessengerInternal.s_EventRegistry.Clear();
-		MakeSingleton._LoadedSingletons.Clear();
-		TaskSystem.s_Enabled = true;
 	}
 
 	public void Dispose()
@@ -117,31 +114,13 @@ public abstract class World : IDisposable
 	protected static GameObject Go(string name) { return Host.SceneObjects.Find(g => g.name == name); }
 
 	// On screen: active up to its root, and no panel on the way dismissed
-	protected static bool Shown(GameObject g)
-	{
-		for (Transform t = null == g ? null : g.transform; null != t; t = t.parent)
-		{
-			UIPanelBase panel = t.GetComponent<UIPanelBase>();
-			if (!t.gameObject.active || (null != panel && !panel.IsShown())) return false;
-		}
-		return null != g;
-	}
+	protected static bool Shown(GameObject g) { return null != g && Program.Shown(g.transform); }
 
 	protected static bool Shown(string name) { return Shown(Go(name)); }
 	protected static string Text(string name) { return Go(name).GetComponent<SpriteText>().Text; }
 
 	// A tap on a visible button (or tab) of that name
-	protected static void Tap(string name)
-	{
-		GameObject g = Host.SceneObjects.Find(o => (o.name == name || o.name == name + "(Clone)") && Shown(o)
-			&& (null != o.GetComponent<UIButton>() || null != o.GetComponent<UIPanelTab>()));
-		Assert.True(null != g, "no visible button " + name);
-		UIPanelTab tab = g.GetComponent<UIPanelTab>();
-		if (null != tab) tab.Value = true;
-		POINTER_INFO tap = new POINTER_INFO();
-		tap.evt = POINTER_INFO.INPUT_EVENT.TAP;
-		if (null != g.GetComponent<UIButton>()) g.GetComponent<UIButton>().OnInput(tap);
-	}
+	protected static void Tap(string name) { Assert.True(Program.Tap(name, 1), "no visible button " + name); }
 
 	// Messenger queries and messages as a caller sends them
 	protected static T Ask<T>(string message, T value = default(T))
