@@ -16,7 +16,7 @@ public static class Program
   touch <x> <y>       put a finger on the screen at that pixel (screen 800x480)
   release             lift the finger
   key <KeyCode>       press and release a key (e.g. key Escape)
-  tap <name> [n]      tap the visible button or tab of that object name (n-th one if several)
+  tap <name> [n]      tap the visible button or tab of that object name (n-th one if several; 0.1 s)
   alert <button>      answer the open native alert with that button (e.g. alert Later)
   pause / resume      the app goes to the background / comes back
   reload              play again: the level loads anew
@@ -75,6 +75,7 @@ public static class Program
 				int n;
 				if (w.Length > 2 && int.TryParse(w[w.Length - 1], out n)) Tap(string.Join(" ", w, 1, w.Length - 2), n);
 				else Tap(rest, 1);
+				Host.Advance(0.1f);		// a tap takes a moment; what it opens is drawn by then
 				break;
 			case "alert":
 				if (!EtceteraAndroid.AnswerAlert(rest)) Console.WriteLine("no alert is open");

@@ -685,9 +685,9 @@ public static class Scenes
 		GameObject badge = Obj("Version-Badge", null, typeof(Persistent));
 		Add<VersionNumberListener>(Text("Version-Label", badge.transform, "").gameObject);
 
-		Dismissed(confirmNuts, confirmOther, needNuts, notConnected, loading);
-		// the shop and its pages switch off when dismissed, so each opening refreshes them
-		foreach (UIPanel p in new[] { goodies, upgrades, outfits, moreNuts, stats, prompt, error }) p.deactivateAllOnDismiss = true;
+		// the pages switch off while they or the shop are dismissed, so each opening refreshes them
+		foreach (UIPanel p in new[] { upgrades, outfits, moreNuts, stats, prompt, error }) p.deactivateAllOnDismiss = true;
+		Dismissed(confirmNuts, confirmOther, needNuts, notConnected, goodies, loading);
 	}
 
 	static UIPanel StorePage(string name, Transform parent, GameObject entry, params int[] options)
@@ -717,7 +717,7 @@ public static class Scenes
 		item.m_CostText = Text("Cost", prefab.transform, "");
 		item.m_CountText = Text("Count", prefab.transform, "");
 		item.m_Equipped = Text("Equipped", prefab.transform, "Equipped");
-		item.m_CostIcon = Model("Money-Icon", prefab.transform, "Money");
+		item.m_CostIcon = Model("Cost-Icon", prefab.transform, "Nut");		// shown for prices in nuts
 		item.m_StateFrame = Model("Owned-Frame", prefab.transform, "Frame");
 		item.m_FXBuySuccess = Fx("FX-Buy", 1f);
 		item.m_FXBuyFail = Fx("FX-Buy-Fail", 1f);

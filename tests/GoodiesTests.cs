@@ -156,23 +156,26 @@ public class GoodiesTests : World
 	}
 
 	[Fact]
-	public void ShopData_MissingOrBadOptionsShowAFinalError()
+	public void ShopData_MissingOrBadOptionsPutAFinalErrorOnScreen()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		File.WriteAllText(Path.Combine(folder, "Broken.xml"), "<ArrayOfOption><option>");
-		Host.ResourcesFolder = folder;
-		List<string> errors = new List<string>();
-		Messenger<string, string, bool>.AddListener(new GameObject("Ear"), "ShowGoodiesError", (ref string t, ref string b, ref bool final) => errors.Add(t + "|" + final));
+		Host.ResourcesFolder = folder;		// no Options there
 		int[] loaded = Hear("OptionsLoaded");
-		foreach (string resource in new[] { "Missing", "Broken" })
-		{
-			GoodiesManager gm = Make<GoodiesManager>(g => g.m_OptionsResource = resource);
-			gm.StartCoroutine(gm.GetGameData());
-		}
+		Play();
+		Menu.BringIn("Goodies-Select-Panel");
+		Host.Advance(0.5f);
+		Assert.True(Shown("Panel-Error"));
+		Assert.Equal("Store Unavailable|The store items could not be loaded.", Text("Error-Title") + "|" + Text("Error-Body"));
+		Assert.False(Go("Error-OK-Button").GetComponent<UIButton>().controlIsEnabled);		// nothing to go back to
+		Go("Error-Title").GetComponent<SpriteText>().Text = "";
+		GoodiesManager gm = Go("Goodies-Select-Panel").GetComponent<GoodiesManager>();
+		gm.m_OptionsResource = "Broken";
+		gm.StartCoroutine(gm.GetGameData());
 		Host.ResourcesFolder = null;
 		Directory.Delete(folder, true);
-		Assert.Equal(new[] { "Store Unavailable|True", "Store Unavailable|True" }, errors);
+		Assert.Equal("Store Unavailable", Text("Error-Title"));
 		Assert.Equal(0, loaded[0]);
 		Assert.Null(Ask<int, PlayerOptionParser.Option>("GetOption", 110));
 	}

@@ -361,8 +361,20 @@ public class JobTests : World
 		Assert.True(large.m_Equipped.gameObject.active);
 		Assert.Equal("2000", gold.m_CostText.Text);
 		Assert.False(gold.m_Equipped.gameObject.active || gold.m_CountText.gameObject.active);
-		Assert.Equal("$0.99", Row("Bag of Nuts").m_CostText.Text);
+		Tap("Tab-Nuts");		// each page is right on its first view
+		Host.Advance(0.1f);
+		GoodiesItem bag = Row("Bag of Nuts");
+		Assert.Equal("$0.99", bag.m_CostText.Text);
+		Assert.False(bag.m_Equipped.gameObject.active || bag.m_CostIcon.active);
+		Tap("Tab-Outfits");
+		Host.Advance(0.1f);
 		Assert.True(Row("Classic Squirrel").m_Equipped.gameObject.active);
+		Assert.Equal("1500", Row("Flying Ace").m_CostText.Text);
+		Assert.False(Row("Flying Ace").m_Equipped.gameObject.active);
+		Tap("Back-Button");		// an option given while the shop is closed shows at the next opening
+		Send("AddOption", 205, 1);
+		OpenShop();
+		Assert.Equal("", Row("Flying Ace").m_CostText.Text);
 	}
 
 	[Fact]
@@ -400,6 +412,8 @@ public class JobTests : World
 		Play();
 		Send("AddOption", 205, 1);
 		OpenShop();
+		Tap("Tab-Outfits");
+		Host.Advance(0.1f);
 		Renderer body = Go("Squirrel").GetComponent<Renderer>();
 		string start = body.sharedMaterial.name;
 		Material ace = Array.Find(Player.GetComponent<PlayerSkinDefinitions>().skins, s => s.optionID == 205).material;
@@ -413,6 +427,8 @@ public class JobTests : World
 		body = Go("Squirrel").GetComponent<Renderer>();
 		Assert.Equal(ace.name, body.sharedMaterial.name);
 		OpenShop();
+		Tap("Tab-Outfits");
+		Host.Advance(0.1f);
 		Buy("Classic Squirrel");
 		Assert.Equal(start, body.sharedMaterial.name);
 		Assert.Equal(0, Ask<int>("GetSkin"));

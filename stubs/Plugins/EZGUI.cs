@@ -91,12 +91,13 @@ public class UIPanelBase : MonoBehaviour
 
 	/// <summary>Panel number in its UIPanelManager; left below 0 it becomes the child position.</summary>
 	public int index = -1;
-	/// <summary>Scene setting: a dismissed panel switches its objects off (else it stays active, off screen).</summary>
+	/// <summary>Scene setting: the panel switches its objects off while it, or a panel around it, is dismissed
+	/// (else it stays active, off screen).</summary>
 	public bool deactivateAllOnDismiss;
 	TransitionCompleteDelegate m_TempDelegates;
 	int m_Transition;
 	bool m_Running;
-	bool m_Dismissed;
+	internal bool m_Dismissed;
 	readonly List<Renderer> m_HiddenRenderers = new List<Renderer>();
 
 	internal static void SetHidden(Renderer r, object by, bool hidden)
@@ -133,15 +134,8 @@ public class UIPanelBase : MonoBehaviour
 		m_Dismissed = !show;
 		if (show)
 		{
-			if (!gameObject.active)
-			{
-				gameObject.SetActiveRecursively(true);
-				// panels inside that are dismissed stay switched off
-				foreach (UIPanelBase inner in GetComponentsInChildren<UIPanelBase>())
-				{
-					if (inner != this && inner.m_Dismissed && inner.deactivateAllOnDismiss) inner.gameObject.SetActiveRecursively(false);
-				}
-			}
+			if (!gameObject.active) gameObject.SetActiveRecursively(true);
+			SwitchPanels();
 			foreach (Renderer r in m_HiddenRenderers) SetHidden(r, this, false);
 			m_HiddenRenderers.Clear();
 		}
@@ -167,10 +161,20 @@ public class UIPanelBase : MonoBehaviour
 		}
 	}
 
+	// the panels here set to switch off are on while neither they nor this panel are dismissed
+	void SwitchPanels()
+	{
+		foreach (UIPanelBase p in gameObject.GetComponentsInChildren<UIPanelBase>(true))
+		{
+			bool on = !m_Dismissed && !p.m_Dismissed;
+			if (p.deactivateAllOnDismiss && p.gameObject.active != on) p.gameObject.SetActiveRecursively(on);
+		}
+	}
+
 	void EndTransition()
 	{
 		m_Running = false;
-		if (m_Dismissed && deactivateAllOnDismiss) gameObject.SetActiveRecursively(false);
+		if (m_Dismissed) SwitchPanels();
 		TransitionCompleteDelegate del = m_TempDelegates;
 		m_TempDelegates = null;
 		if (null != del) del(this, s_Transition);
@@ -206,7 +210,7 @@ public class UIPanelManager : MonoBehaviour
 	UIPanelBase m_Current;
 	bool m_CurrentKnown;
 
-	/// <summary>The panel brought in last; at first the first active panel child.</summary>
+	/// <summary>The panel brought in last; at first the first panel child not dismissed.</summary>
 	public UIPanelBase CurrentPanel
 	{
 		get
@@ -216,7 +220,7 @@ public class UIPanelManager : MonoBehaviour
 				m_CurrentKnown = true;
 				foreach (UIPanelBase p in Panels())
 				{
-					if (p.IsShown()) { m_Current = p; break; }
+					if (!p.m_Dismissed) { m_Current = p; break; }
 				}
 			}
 			return m_Current;
@@ -243,7 +247,7 @@ public class UIPanelManager : MonoBehaviour
 	void Start()
 	{
 		UIPanelBase current = CurrentPanel;
-		foreach (UIPanelBase p in Panels()) if (p != current && p.IsShown()) p.DismissImmediate();
+		foreach (UIPanelBase p in Panels()) if (p != current && !p.m_Dismissed) p.DismissImmediate();
 	}
 
 	// a panel added is off screen until brought in
