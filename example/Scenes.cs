@@ -180,7 +180,7 @@ public static class Scenes
 		// Effects
 		BasicEffect fxPickUp = Fx("FX-Nut-Pickup", 0.5f), fxFire = Fx("FX-Fire-Trail", 0f), fxFlame = Fx("FX-Flame", 0f);
 		BasicEffect fxDizzy = Fx("FX-Dizzy", 0f), fxSplinters = Fx("FX-Splinters", 1f), fxWhoosh = Fx("FX-Whoosh", 0.5f);
-		BasicEffect fxBoom = Fx("FX-Explosion", 1f), fxFeathers = Fx("FX-Feathers", 1f), fxCrash = Fx("FX-Crash", 1.5f);
+		BasicEffect fxBoom = Fx("FX-Explosion", 1f), fxFeathers = Fx("FX-Feathers", 1f), fxCrash = Fx("FX-Crash", 0f);	// stays on the player
 		BasicEffect fxMagnet = Fx("FX-Magnet-On", 1f), fxHelmet = Fx("FX-Helmet-On", 1f), fxHoot = Fx("FX-Owl-Hoot", 1f);
 
 		// Spawnable prefabs

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on an effect prefab. Playing an effect makes an instance at the target, attached to it,
-/// so it follows the target until it is stopped or its lifetime runs out.
+/// Sits on an effect prefab. Playing an effect makes an instance at the target. A one-shot effect (one
+/// with a lifetime) stays where it was played, so it outlives a target that is removed at once; one
+/// without a lifetime is attached to the target and follows it until it is stopped.
 /// </summary>
 public class BasicEffect : MonoBehaviour
 {
@@ -35,7 +36,10 @@ public class BasicEffect : MonoBehaviour
 		}
 		Transform TargetTransform = Target.transform;
 		BasicEffect Instance = GameObject.Instantiate( Effect, TargetTransform.position, TargetTransform.rotation ) as BasicEffect;
-		Instance.transform.parent = TargetTransform;
+		if ( Effect.m_Lifetime <= 0.0f )
+		{
+			Instance.transform.parent = TargetTransform;
+		}
 		return Instance;
 	}
 

@@ -180,9 +180,7 @@ public class PlayerController : MonoBehaviour {
     {
         if(null != _animation && null != _animChomp && _animChomp.Length > 0)
         {
-            // The upper bound of Random.Range is exclusive and the lower bound here is 1, so index
-            // 0 ("Chomp 1") is never picked. With three entries the result is 1 or 2.
-            int chompIndex = UnityEngine.Random.Range(1, _animChomp.Length);
+            int chompIndex = UnityEngine.Random.Range(0, _animChomp.Length);
             if(null != _animChomp[chompIndex])
             {
                 _animation.Play(_animChomp[chompIndex].name);

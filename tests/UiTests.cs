@@ -120,6 +120,25 @@ public class UiTests : World
 	}
 
 	[Fact]
+	public void Effects_OneShotStaysWherePlayedAndOutlivesItsTarget_AnEffectWithoutLifetimeFollows()
+	{
+		GameObject tree = Make<Transform>().gameObject, player = Make<Transform>().gameObject;
+		BasicEffect splinters = Fx("Splinters");
+		splinters.m_Lifetime = 1f;
+		BasicEffect shot = BasicEffect.PlayEffect(tree, splinters), trail = BasicEffect.PlayEffect(player, Fx("Trail"));
+		UnityEngine.Object.Destroy(tree);
+		player.transform.position = new Vector3(3f, 0f, 0f);
+		Host.Advance(0.5f);
+		Assert.True(null != shot && shot.transform.position == Vector3.zero);
+		Assert.Equal(new Vector3(3f, 0f, 0f), trail.transform.position);
+		Host.Advance(0.6f);
+		Assert.True(null == shot);		// its lifetime is over
+		BasicEffect.StopEffect(ref trail);
+		Host.Frame();
+		Assert.Equal(0, Played(player.transform, "Trail"));
+	}
+
+	[Fact]
 	public void Hotkey_OnlyTheHighestVisibleButtonOfTheKeyFires()
 	{
 		List<string> pressed = new List<string>();
