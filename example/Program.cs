@@ -13,6 +13,7 @@ public static class Program
 @"Commands (one a line):
   wait <seconds>      let game time pass
   tilt <v>            tilt the device, -1 (left) .. 1 (right), 0 = level
+  turn <orientation>  turn the device (e.g. turn LandscapeRight, turn Portrait)
   touch <x> <y>       put a finger on the screen at that pixel (screen 800x480)
   release             lift the finger
   key <KeyCode>       press and release a key (e.g. key Escape)
@@ -68,6 +69,7 @@ public static class Program
 		{
 			case "wait": Host.Advance(Number(w, 1)); break;
 			case "tilt": Host.SetAcceleration(new Vector3(0f, -Number(w, 1), -1f)); break;
+			case "turn": Host.SetDeviceOrientation((DeviceOrientation)Enum.Parse(typeof(DeviceOrientation), rest, true)); break;
 			case "touch": Host.SetTouch(true, new Vector2(Number(w, 1), Number(w, 2))); break;
 			case "release": Host.SetTouch(false, Vector2.zero); break;
 			case "key": PressKey(rest); break;
@@ -190,6 +192,7 @@ public static class Program
 		Messenger<int>.BroadcastToAllListeners("GetNutsGrabbed", ref runNuts);
 		Messenger<int>.BroadcastToAllListeners("GetNuts", ref savedNuts);
 		Console.WriteLine(string.Format(Inv, "distance: {0:F1}  nuts: {1} this run, {2} saved", distance, runNuts, savedNuts));
+		Console.WriteLine("screen: " + Screen.orientation);
 	}
 
 	// Panels first, then the list entries and panels inside them

@@ -246,13 +246,14 @@ public static class Scenes
 		OpenFeintInterface of = Add<OpenFeintInterface>(Obj("OpenFeint", null));
 		of._AppName = "Downhill";
 		Add<GameCenterInterface>(Obj("GameCenter", null));
+		Add<PlatformExtraInfo>(Obj("PlatformInfo", null)).m_BundleID = "com.example.downhill";
 		JumptapManager jt = Add<JumptapManager>(Obj("Jumptap", null));
 		jt.m_ApplicationID = "com.example.downhill";
 		jt.m_URL = ConversionUrl;
 		RateThisApp rate = Add<RateThisApp>(Obj("RateThisApp", null));
 		rate.m_AutoPopupOnLaunchCounter = true;
 		rate.m_LaunchesBeforePopup = 3;
-		Add<PlatformExtraInfo>(Obj("PlatformInfo", null)).m_BundleID = "com.example.downhill";
+		rate.m_AndroidURI = "market://details?id=com.example.downhill";
 		Add<VersionNumber>(Obj("Version", null)).versionString = "1.2.0";
 		GameObject mixer = Obj("AudioMixer", null, typeof(AudioMixer));
 		AudioMix gameOverMix = Add<AudioMix>(Obj("Mix-GameOver", mixer.transform));

@@ -96,7 +96,7 @@ public class JumptapManager : MonoBehaviour
 	                {
 	                    break;
 	                }
-	                else
+	                else if (tries + 1 < m_WebTries)
 	                {
 	                    // A new request replaces a failed or timed-out one before the next try.
 	                    Request = new UnityEngine.WWW(m_URL);
@@ -106,7 +106,7 @@ public class JumptapManager : MonoBehaviour
 	            }
 
 				//Set the flag so it doesnt re-request
-	            if (Request.error == null)
+	            if (Request.isDone && Request.error == null)
 	            {
 	                // Only success sets the flag; any error leaves it at 0 so the next launch
 	                // retries.

@@ -511,24 +511,21 @@ public class JobTests : World
 		Assert.True(hidden.active);
 	}
 
+	// The conversion server on this machine: waits for the game's next request while the game runs,
+	// answers it with that status and gives its query
+	static string Answer(System.Net.HttpListener server, int status)
+	{
+		System.Threading.Tasks.Task<System.Net.HttpListenerContext> asked = server.GetContextAsync();
+		for (int i = 0; i < 300 && !asked.IsCompleted; ++i) { System.Threading.Thread.Sleep(10); Host.Advance(0.1f); }
+		Assert.True(asked.IsCompleted, "no request");
+		asked.Result.Response.StatusCode = status;
+		asked.Result.Response.Close();
+		return asked.Result.Request.Url.Query;
+	}
+
 	[Fact]
 	public void J19_SocialAndAnalytics_EventsDashboardsConversionAndRatePrompt()
 	{
-		Play(1f);
-		Assert.Contains("StartLevel {}", FlurryAndroid.Events);
-		OpenFeintInterface.ShowDashboard();
-		GameCenterInterface.ShowLeaderboard("distance");
-		Assert.Contains("Dashboard", OpenFeintFacade.Launches);
-		Assert.Contains(GameCenterBinding.Shown, s => s.EndsWith("distance"));
-		Assert.Equal(1, PlayerPrefs.GetInt("FirstRun"));
-		string firstRun = PlayerPrefs.GetString("FirstRunDate");
-		Assert.NotNull(Go("Jumptap"));		// posting the conversion
-		Launch();
-		Play(1f);
-		Assert.NotNull(Go("Jumptap"));		// not tracked yet: posted again
-		Assert.Equal(firstRun, PlayerPrefs.GetString("FirstRunDate"));
-		Assert.Null(EtceteraAndroid.OpenAlert);
-		// a conversion server on this machine answers: the post succeeds and is not made again
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
@@ -539,22 +536,31 @@ public class JobTests : World
 			server.Prefixes.Add("http://localhost:" + port + "/");
 			server.Start();
 			Scenes.ConversionUrl = "http://localhost:" + port + "/a/conversion?hid={0}&app={1}&event=Purchase&date={2}";
+			Play(0.1f);
+			Assert.Contains("StartLevel {}", FlurryAndroid.Events);
+			OpenFeintInterface.ShowDashboard();
+			GameCenterInterface.ShowLeaderboard("distance");
+			Assert.Contains("Dashboard", OpenFeintFacade.Launches);
+			Assert.Contains(GameCenterBinding.Shown, s => s.EndsWith("distance"));
+			Assert.Equal(1, PlayerPrefs.GetInt("FirstRun"));
+			string firstRun = PlayerPrefs.GetString("FirstRunDate");
+			for (int i = 0; i < 3; ++i) Answer(server, 503);		// the three tries fail
+			Host.Advance(2f);
+			Assert.Equal(0, PlayerPrefs.GetInt("PurchaseTracked"));
 			Launch();
 			Play(0.1f);
-			System.Threading.Tasks.Task<System.Net.HttpListenerContext> asked = server.GetContextAsync();
-			Assert.True(asked.Wait(5000));
-			Assert.Contains("event=Purchase&date=" + firstRun, asked.Result.Request.Url.Query);
-			asked.Result.Response.Close();
+			Assert.Contains("app=" + PlatformExtraInfo.GetBundleID() + "&event=Purchase&date=" + firstRun, Answer(server, 200));		// posted again
 			for (int i = 0; i < 100 && 0 == PlayerPrefs.GetInt("PurchaseTracked"); ++i) { System.Threading.Thread.Sleep(20); Host.Advance(0.5f); }
 			Scenes.ConversionUrl = url;
 		}
 		Assert.Equal(1, PlayerPrefs.GetInt("PurchaseTracked"));
+		Assert.Null(EtceteraAndroid.OpenAlert);
 		Launch();
 		Play(1f);
-		Assert.Null(Go("Jumptap"));
+		Assert.Null(Go("Jumptap"));		// tracked: not posted again
 		Assert.NotNull(EtceteraAndroid.OpenAlert);		// from the third launch on: the rate prompt
 		EtceteraAndroid.AnswerAlert("Rate Now!");
-		Assert.Contains(Go("RateThisApp").GetComponent<RateThisApp>().m_AndroidURI, Host.OpenedUrls);
+		Assert.Contains("market://details?id=" + PlatformExtraInfo.GetBundleID(), Host.OpenedUrls);		// this app's page
 		Launch();
 		Play(1f);
 		Assert.Null(EtceteraAndroid.OpenAlert);
