@@ -141,12 +141,12 @@ public static class Program
 		return true;
 	}
 
-	// What the player can see: active objects whose parents are active too, drawn unless hidden
-	// (a dismissed panel hides what it holds), and panels that are brought in
+	// What the player can see: active objects whose parents are active too, drawn (renderer on and not hidden;
+	// a dismissed panel hides what it holds), and panels that are brought in
 	static List<GameObject> Visible()
 	{
 		return Host.SceneObjects.Where(go => Shown(go.transform)
-			&& (null == go.GetComponent<Renderer>() || go.GetComponent<Renderer>().enabled)).ToList();
+			&& (null == go.GetComponent<Renderer>() || go.GetComponent<Renderer>().isVisible)).ToList();
 	}
 
 	public static bool Shown(Transform t)

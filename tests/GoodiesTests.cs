@@ -169,6 +169,7 @@ public class GoodiesTests : World
 		Assert.True(Shown("Panel-Error"));
 		Assert.Equal("Store Unavailable|The store items could not be loaded.", Text("Error-Title") + "|" + Text("Error-Body"));
 		Assert.False(Go("Error-OK-Button").GetComponent<UIButton>().controlIsEnabled);		// nothing to go back to
+		Assert.False(Program.Tap("Error-OK-Button", 1));		// and not on screen
 		Go("Error-Title").GetComponent<SpriteText>().Text = "";
 		GoodiesManager gm = Go("Goodies-Select-Panel").GetComponent<GoodiesManager>();
 		gm.m_OptionsResource = "Broken";

@@ -106,7 +106,7 @@ public class UIPanelBase : MonoBehaviour
 		HashSet<object> set;
 		if (!s_HiddenBy.TryGetValue(r, out set)) s_HiddenBy[r] = set = new HashSet<object>();
 		if (hidden) set.Add(by); else set.Remove(by);
-		r.enabled = 0 == set.Count;
+		Host.SetUndrawn(r, 0 < set.Count);
 	}
 
 	internal static void ClearHidden() { s_HiddenBy.Clear(); }

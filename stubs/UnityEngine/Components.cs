@@ -98,11 +98,12 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		bool m_Enabled = true;
+		internal bool m_Undrawn;
 		Material[] m_Materials = new Material[0];
 		bool m_Instanced;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.IsLive; } }
+		public bool isVisible { get { return m_Enabled && !m_Undrawn && gameObject.IsLive; } }
 
 		public Material sharedMaterial
 		{

@@ -115,6 +115,9 @@ namespace UnityEngine
 			Screen.s_Height = height;
 		}
 
+		// A UI kit that hides a control draws nothing for it; the renderer's own enabled flag stays the game's.
+		public static void SetUndrawn(Renderer r, bool undrawn) { r.m_Undrawn = undrawn; }
+
 		public static void AddClip(Animation animation, string name, float length) { animation.AddState(name, length); }
 
 		public static void SetSeed(int seed) { Random.Seed(seed); }
