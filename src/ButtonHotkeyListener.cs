@@ -47,7 +47,8 @@ public class ButtonHotkeyListener : MonoBehaviour
 	
 	void OnHotKeyAttempted( ref KeyCode Key, ref int PriorityIndex )
 	{
-		if ( Key == m_HotKey && PriorityIndex > m_HighestPriority )
+		// A hidden button hears the broadcast too, but takes no part, so it can't match an index.
+		if ( Key == m_HotKey && PriorityIndex > m_HighestPriority && null != renderer && renderer.isVisible )
 		{
 			m_HighestPriority = PriorityIndex;
 		}

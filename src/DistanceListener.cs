@@ -13,17 +13,16 @@ public class DistanceListener : MonoBehaviour
 	void Awake()
 	{
 		_Text = GetComponent<SpriteText>();
-		
-		// Checked once at Awake, so changing the flag later does not start or stop the polling
-		// loop.
-		if ( _UpdateEveryFrame )
-		{
-			StartCoroutine( UpdateDistanceRoutine() );
-		}
 	}
 	
 	void OnEnable()
 	{
+		// Checked at each enable, since switching the object off stops the polling loop.
+		if ( _UpdateEveryFrame )
+		{
+			StartCoroutine( UpdateDistanceRoutine() );
+		}
+
         // Listeners are attached only for the modes that are switched on.
         if ( _UpdateOnPause ) 	{ Messenger<bool>.AddListener( gameObject, "PauseWorld", new Callback<bool>( OnPauseWorld ) ); }
         if ( _UpdateOnGameOver ){ Messenger<float,int>.AddListener( gameObject, "GameOver", new Callback<float,int>( OnGameOver ) ); }
@@ -33,6 +32,7 @@ public class DistanceListener : MonoBehaviour
 	{
 		if ( _UpdateOnPause )	{ Messenger<bool>.RemoveListener( gameObject, "PauseWorld", new Callback<bool>( OnPauseWorld ) ); }
         if ( _UpdateOnGameOver ){ Messenger<float,int>.RemoveListener( gameObject, "GameOver", new Callback<float,int>( OnGameOver ) ); }
+		StopAllCoroutines();
 	}
 	
 	void OnPauseWorld( ref bool Pause )

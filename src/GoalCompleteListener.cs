@@ -58,12 +58,18 @@ public class GoalCompleteListener : MonoBehaviour
 	{
         Messenger<int,int,int,bool>.AddListener( gameObject, "ShowGoalComplete", new Callback<int,int,int,bool>( OnShowGoalComplete ) );
         Messenger.AddListener( gameObject, "GoalCompleteButtonPressed", new Callback( OnGoalCompleteButtonPressed ) );
+        // An animation that was running when this went off carries on from its state.
+        if ( _animateProgressActive )
+        {
+			StartCoroutine( AnimateProgress() );
+		}
 	}
 	
 	void OnDisable()
 	{
         Messenger<int,int,int,bool>.RemoveListener( gameObject, "ShowGoalComplete", new Callback<int,int,int,bool>( OnShowGoalComplete ) );
         Messenger.RemoveListener( gameObject, "GoalCompleteButtonPressed", new Callback( OnGoalCompleteButtonPressed ) );
+        StopAllCoroutines();
 	}
 
 	void Start()
@@ -237,7 +243,24 @@ public class GoalCompleteListener : MonoBehaviour
 	
 	void OnGoalCompleteButtonPressed()
 	{
-		// Skips to the end; the coroutine leaves the bar at its current value.
+		// Skips to the end: the bar, rank and progress text take the values the animation ends on.
+		if ( _animateProgressActive )
+		{
+			bool leveledUp = rankBefore.name != rankAfter.name;
+			if ( leveledUp && null != _Rank )
+			{
+				_Rank.Text = rankAfter.name;
+			}
+			if ( leveledUp && _desiredProgressBarVal > 0.0f && null != _ProgressText )
+			{
+				_ProgressText.Text = progressIntoAfter.ToString() + "/" + rankAfter.requiredScore.ToString();
+			}
+			_currentProgressBarVal = ( leveledUp && _desiredProgressBarVal <= 0.0f ) ? 1.0f : _desiredProgressBarVal;
+			if ( null != _ProgressBar )
+			{
+				_ProgressBar.Value = _currentProgressBarVal;
+			}
+		}
 		_animateState = EAnimationStates.FINISHED_ANIMATING;
 	}
 

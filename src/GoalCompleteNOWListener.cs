@@ -91,7 +91,8 @@ public class GoalCompleteNOWListener : MonoBehaviour
 			_Panel.BringIn();
 			
 
-			// Each goal schedules its own dismiss, so close goals may hide the banner early.
+			// A newer goal drops the earlier goal's dismiss, so each banner stays its full time.
+			CancelInvoke();
 			Invoke("OnDismiss", _SecondsForDisplay);
 		}
 	}

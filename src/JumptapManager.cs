@@ -13,7 +13,7 @@ public class JumptapManager : MonoBehaviour
 	public string m_FlagKeyFirstRun = "FirstRun";
 	public string m_FlagKeyFirstRunDate = "FirstRunDate";
 	public string m_FlagKeyPurchaseTracked = "PurchaseTracked";
-	public string m_DateFormatString = "yyyyMMddhhmmss";
+	public string m_DateFormatString = "yyyyMMddHHmmss";
 	public string m_URL = "http://a.jumptap.com/a/conversion?hid={0}&app={1}&event=Purchase&date={2}"; // uses "hid" or Hardware ID
 	
 	private float m_WebTimeout = 30.0f; // Timeout in seconds before HTTP connection should wait before assuming failure

@@ -60,13 +60,14 @@ public class MobclixManager : MonoBehaviour
 	private int			m_AdPositionY;
 	private bool		m_AdRequested;
 	/// <summary>
-	/// True while a native ad request is outstanding; shared across instances because the plugin
-	/// has a single banner.
+	/// True while a native ad request is outstanding or a full-screen ad is on screen; shared across
+	/// instances because the plugin has a single banner.
 	/// </summary>
 	private static bool	s_WaitingForAd					= false;
 	private static bool s_BannerCreated					= false;
 	private static float s_LastAdTime;
 	private float		m_ScreenDensity					= 1.0f;
+	private Vector3		m_BannerFrameScale;
 	#endregion
 	
 
@@ -116,6 +117,10 @@ public class MobclixManager : MonoBehaviour
 		// The banner is created once at start and kept hidden until DoShowAd reveals it.
 		if (m_AdType != MobclixManager.AdTypes.FULL_SCREEN)
 		{
+			if (null != m_PanelForBannerFrame)
+			{
+				m_BannerFrameScale = m_PanelForBannerFrame.transform.localScale;
+			}
 			CalculateAdPosition();
 			CreateBanner();
 			MobclixAndroid.hideBanner(true);			
@@ -231,8 +236,8 @@ public class MobclixManager : MonoBehaviour
 	{
 		Debug.LogWarning("Mobclix Ad Failed, error: " + error);
 
-		// Only ends the ad if a request is still pending, so a failure after a timeout does not
-		// finish it twice.
+		// Only ends the ad while it is still awaited, so a failure after a timeout does not finish
+		// it twice.
 		if (s_WaitingForAd)
 		{
 			OnFullScreenAdFinished();
@@ -249,6 +254,12 @@ public class MobclixManager : MonoBehaviour
 		Debug.LogWarning("Mobclix Ad Failed, error: " + error);
 
 		OnBannerFinished();
+	}
+
+	public void OnBannerLoadFailed(string error) 
+	{
+		// A failed load is no longer pending, so later shows and forced refreshes go ahead.
+		s_WaitingForAd = false;
 	}
 	#endregion
 
@@ -371,6 +382,8 @@ public class MobclixManager : MonoBehaviour
 				
 				if (MobclixAndroid.isFullScreenAdReady())
 				{
+					// Waiting until the ad is dismissed, so a failure to display it also ends it.
+					s_WaitingForAd = true;
 					MobclixAndroid.displayFullScreenAd();
 				}
 				else if (!m_AdRequested) 
@@ -380,6 +393,13 @@ public class MobclixManager : MonoBehaviour
 					
 					// Without this timeout a request that never answers would leave the game
 					// waiting for "InterstitialAdComplete".
+					Invoke("OnFullScreenAdTimeout",m_AdTimeout);
+				}
+				else
+				{
+					// The ad requested in Start is not ready yet: wait for it as for a new request,
+					// with the same timeout.
+					s_WaitingForAd = true;
 					Invoke("OnFullScreenAdTimeout",m_AdTimeout);
 				}
 				
@@ -397,9 +417,8 @@ public class MobclixManager : MonoBehaviour
 					Vector3 scale = Vector3.one;
 					if (null != m_PanelForBannerFrame)
 					{
-						scale = m_PanelForBannerFrame.transform.localScale;
-						// Multiplies the frame's existing scale, so each show compounds it when
-						// density is not 1.
+						// Scales the frame's scale from the scene, so showing again gives the same size.
+						scale = m_BannerFrameScale;
 						scale.x *= m_ScreenDensity;
 						scale.y *= m_ScreenDensity;
 						m_PanelForBannerFrame.transform.localScale = scale;
@@ -451,6 +470,7 @@ public class MobclixManager : MonoBehaviour
 		if (!s_BannerCreated)
 		{
 			MobclixAndroidManager.adDidLoadEvent 	+= OnAdDidLoadEvent;
+			MobclixAndroidManager.adDidFailEvent 	+= OnBannerLoadFailed;
 	
 			s_WaitingForAd = true;
 

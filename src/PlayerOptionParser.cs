@@ -178,7 +178,7 @@ public class PlayerOptionParser
                     string Progress = ((XMLNode)OptionList[a]).GetValue("progress>0>_text");
                     if(Progress != null && Progress.Length > 0)
                     {
-                        NewOptionValue.Progress = Convert.ToSingle( Progress ); 
+                        NewOptionValue.Progress = Convert.ToSingle( Progress, System.Globalization.CultureInfo.InvariantCulture ); 
                     }
                     
                     // and add to the correct list

@@ -57,20 +57,19 @@ public class PlayerRankListener : MonoBehaviour {
     /// <param name="rank">Rank.</param>
     private void OnGetRankFromScore(ref int curScore, ref SRank rank)
     {
-        // Returns the first rank whose running total the score reaches, not the highest. With
-        // requirements 10, 20 and a score of 35, the first rank (total 10) is returned. Null when
-        // the score reaches none.
+        // Returns the highest rank whose running total the score reaches. With requirements 10, 20
+        // and a score of 35, the second rank (total 30) is returned. Null when the score reaches
+        // none.
         int total = 0;
+        rank = null;
         for (int i = 0; i < _ranks.Length; ++i)
         {
             total += _ranks[i].requiredScore;
             if (curScore >= total)
             {
                 rank = _ranks[i];
-                return;
             }
         }
-        rank = null;
     }
 
     /// <summary>

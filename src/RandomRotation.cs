@@ -65,8 +65,8 @@ public class RandomRotation : MonoBehaviour
     void OnEnable()
     {
         Messenger<bool>.AddListener(gameObject, "PauseWorld", OnPauseWorld);
-        // A speed of zero starts no coroutine. Disabling stops coroutines, so each enable starts a
-        // new one.
+        // A speed of zero starts no coroutine. Disabling stops the coroutine, so each enable starts
+        // a new one.
         if (Mathf.Abs(_angularVelocity) > float.Epsilon)
         {
             StartCoroutine(UpdateRotation());
@@ -76,6 +76,7 @@ public class RandomRotation : MonoBehaviour
     void OnDisable()
     {
         Messenger<bool>.RemoveListener(gameObject, "PauseWorld", OnPauseWorld);
+        StopAllCoroutines();
     }
     void OnPauseWorld(ref bool pauseWorld)
     {

@@ -23,6 +23,15 @@ public class ScrollingUV : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        // The per-object copy goes with its object.
+        if (null != _MeshMaterial)
+        {
+            Destroy(_MeshMaterial);
+        }
+    }
+
     void Update()
     {
         // The offset grows without limit. The texture's wrap mode decides how it repeats.

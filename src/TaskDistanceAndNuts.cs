@@ -18,8 +18,11 @@ public class TaskDistanceAndNuts : Task {
     protected override void Start() {
         base.Start();
 
-        m_Count = 0;
-        m_DistanceTraveled = 0.0f;
+        // Resumes from saved progress, which only rises once the nuts were grabbed.
+        m_Count = (m_Progress > 0.0f) ? m_NutsRequired : 0;
+        m_DistanceTraveled = (m_Progress * m_DistanceToTravel * 0.01f);
+        // A refresh runs Start again, so the earlier loop stops before a new one starts.
+        StopAllCoroutines();
         StartCoroutine(CheckDistance());
     }
 

@@ -13,6 +13,8 @@ public class TaskDistanceTraveled : Task {
 
         // Resumes from saved progress: 40 percent of 1000 restores 400 traveled.
         m_DistanceTraveled = (m_Progress * m_DistanceToTravel * 0.01f);
+        // A refresh runs Start again, so the earlier loop stops before a new one starts.
+        StopAllCoroutines();
         StartCoroutine(CheckDistance());
     }
 

@@ -14,6 +14,8 @@ public class TaskDistanceWithoutNuts : Task {
         // Saved progress is restored as distance since the last nut, so 25 percent of 1000 resumes
         // at 250.
         m_DistanceSinceLastNut = (m_Progress * m_DistanceToTravel * 0.01f);
+        // A refresh runs Start again, so the earlier loop stops before a new one starts.
+        StopAllCoroutines();
         StartCoroutine(CheckDistance());
     }
 

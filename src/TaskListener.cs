@@ -148,6 +148,10 @@ public class TaskListener : MonoBehaviour {
             if (task.Value.persist == false && (task.Value.type == STask.ETaskType.TRICK || task.Value.complete == false)) {
                 task.Value.complete = false;
                 task.Value.progress = 0;
+                // completing a trick switched it off; tricks are active always
+                if (task.Value.type == STask.ETaskType.TRICK) {
+                    task.Value.active = true;
+                }
             }
         }
     }
@@ -305,7 +309,7 @@ public class TaskListener : MonoBehaviour {
                 }
                 // The saved format is "id:progress" pairs joined by commas, for example
                 // "12:100,30:45.5".
-                progress = progress + task.Value.id.ToString() + ":" + task.Value.progress.ToString();
+                progress = progress + task.Value.id.ToString() + ":" + task.Value.progress.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         Utilities.Save("Tasks", progress);
@@ -329,7 +333,7 @@ public class TaskListener : MonoBehaviour {
                     // A malformed number throws here; entries whose ids are not indexed are
                     // skipped.
                     int id = System.Convert.ToInt32(values[0]);
-                    float val = (float)System.Convert.ToDouble(values[1]);
+                    float val = (float)System.Convert.ToDouble(values[1], System.Globalization.CultureInfo.InvariantCulture);
                     STask task;
                     if (m_IndexedTasks.TryGetValue(id, out task)) {
                         task.progress = val;

@@ -24,11 +24,16 @@ public class TaskNutsCollectedWithTimeLimit : Task {
     private void OnEnable() {
         Messenger<int, int>.AddListener(gameObject, "GrabbedNut", OnGrabbedNut);
         Messenger<bool>.AddListener(gameObject, "PauseWorld", OnPauseWorld);
+        // A time limit that was counting when this went off counts on from where it was.
+        if (m_CheckingTimeLimit) {
+            StartCoroutine(CheckTimeLimit());
+        }
     }
 
     private void OnDisable() {
         Messenger<int, int>.RemoveListener(gameObject, "GrabbedNut", OnGrabbedNut);
         Messenger<bool>.RemoveListener(gameObject, "PauseWorld", OnPauseWorld);
+        StopAllCoroutines();
     }
 
     private void OnGrabbedNut(ref int type, ref int val) {

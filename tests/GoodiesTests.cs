@@ -70,10 +70,10 @@ public class GoodiesTests : World
 	}
 
 	[Theory]
-	[InlineData(0, "A", 0)]
-	[InlineData(4, "B", 2)]
-	[InlineData(12, "C", 5)]
-	public void NextRank_IsTheFirstNotReachedWithProgressInto_OrTheLastFull(int score, string rank, int progress)
+	[InlineData(0, "A", 0, null)]
+	[InlineData(4, "B", 2, "A")]
+	[InlineData(12, "C", 5, "C")]
+	public void NextRank_IsTheFirstNotReachedWithProgressInto_OrTheLastFull_RankIsTheHighestReached(int score, string rank, int progress, string reached)
 	{
 		Ranks();
 		PlayerRankListener.SRank next = null;
@@ -81,6 +81,7 @@ public class GoodiesTests : World
 		Messenger<int, PlayerRankListener.SRank, int>.BroadcastToAllListeners("GetNextRank", ref score, ref next, ref into);
 		Assert.Equal(rank, next.name);
 		Assert.Equal(progress, into);
+		Assert.Equal(reached, Ask<int, PlayerRankListener.SRank>("GetRankFromScore", score)?.name);
 	}
 
 	[Fact]
@@ -113,6 +114,34 @@ public class GoodiesTests : World
 		Assert.Equal(30, Nuts());
 	}
 
+	[Fact]
+	public void GoalPanel_APressShowsTheEndAtOnce_AndThePanelAnimatesAgainAfterBeingSwitchedOff()
+	{
+		Play();
+		Player.GetComponent<CharacterController>().enabled = false;		// a flight that hits nothing
+		GameObject panel = Go("Goal-Complete-Panel");
+		Action<int, int> show = (before, after) =>
+		{
+			int id = 1;
+			bool wait = false;
+			Messenger<int, int, int, bool>.BroadcastToAllListeners("ShowGoalComplete", ref id, ref before, ref after, ref wait);
+		};
+		show(1, 3);		// from Branch Hopper (0 of 1) up to Canopy Glider (1 of 2)
+		Host.Advance(1f);
+		Send("GoalCompleteButtonPressed");
+		Transform bar = Go("Rank-Progress-Bar(Clone)").transform;
+		Assert.Equal("Canopy Glider", Text("Goal-Rank"));
+		Assert.Equal("1/2", bar.Find("progress-text").GetComponent<SpriteText>().Text);
+		Assert.Equal(0.5f, bar.GetComponent<UIProgressBar>().Value);
+		show(1, 3);
+		Host.Advance(1f);
+		panel.SetActiveRecursively(false);
+		panel.SetActiveRecursively(true);
+		show(3, 5);		// on to Sky Acorn
+		Host.Advance(8f);
+		Assert.Equal("Sky Acorn", Text("Goal-Rank"));
+	}
+
 	const string Options = @"<ArrayOfOption>
 		<option><optionID>1</optionID><title>One</title><type>gear</type><cost>0</cost><costBang>5</costBang><rewardBang>0</rewardBang>
 			<autoSet>Yes</autoSet><parentOptionID>7</parentOptionID><isRepeatable>T</isRepeatable><wallPostID>-1</wallPostID><available>1</available><visible>true</visible></option>
@@ -137,6 +166,7 @@ public class GoodiesTests : World
 	public void ParseRecord_HandleBangAndOptionsWithParents_MissingFields()
 	{
 		PlayerOptionParser record = new PlayerOptionParser();
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");		// a device that writes 40,5
 		Assert.True(record.ParseRecord(@"<PlayerDetail><player><handle>Sam</handle><bang>12</bang></player><options>
 			<Opt><optionID>5</optionID><progress>-2</progress></Opt>
 			<Opt><optionID>6</optionID><parentOption>5</parentOption><progress>40.5</progress></Opt>

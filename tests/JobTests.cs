@@ -53,6 +53,9 @@ public class JobTests : World
 		Host.Advance(80f);
 		d = Distance();
 		Host.Advance(1f);
+		Go("Distance").SetActiveRecursively(false);		// the label off and on again keeps counting
+		Go("Distance").SetActiveRecursively(true);
+		Host.Advance(1f);
 		Assert.InRange(early, 11.5f, 12.5f);
 		Assert.True(Distance() - d > early + 3f);		// faster after each period
 		Assert.Matches(@"^\d{1,3}(,\d{3})+m$", Text("Distance"));

@@ -52,6 +52,9 @@ public class TaskTests : World
 		Tasks(new[] { 5, 3, 1, 4, 2 });
 		Assert.Equal(new[] { true, true, true, false, false }, new[] { 1, 2, 3, 4, 5 }.Select(Active));
 		Assert.True(Active(200));
+		Send("TaskUpdate", 200, 100f);		// the trick done in one run
+		Send("Restart");
+		Assert.True(Active(200));		// and there to earn again in the next
 		Assert.False(Active(100) || Active(999));
 		Assert.Equal(new[] { 1, 2, 3, -1 }, new[] { 1, 2, 3, 6 }.Select(i => Ask<int, int>("GetTaskByGoalIndex", i)));
 		Assert.Equal("Unknown", Task(999).name);
@@ -150,10 +153,10 @@ public class TaskTests : World
 	[Fact]
 	public void NutTrackers_ValueOrTypeCountsExclusiveStreaksAndTimeLimits()
 	{
-		Tasks(new[] { 1, 2, 3 },
+		GameObject tasks = Tasks(new[] { 1, 2, 3 },
 			Track<TaskNutsCollected>(1, t => { t.m_Type = 0; t.m_Required = 5; }),
 			Track<TaskNutsCollected>(2, t => { t.m_Type = 2; t.m_Required = 2; t.m_Exclusively = true; }),
-			Track<TaskNutsCollectedWithTimeLimit>(3, t => { t.m_Type = 1; t.m_Required = 3; t.m_TimeLimitForEach = 1f; }));
+			Track<TaskNutsCollectedWithTimeLimit>(3, t => { t.m_Type = 1; t.m_Required = 3; t.m_TimeLimitForEach = 1f; })).gameObject;
 		Host.Frame();
 		Func<float[]> progress = () => new[] { Progress(1), Progress(2), Progress(3) };
 		Send("GrabbedNut", 2, 3);		// a gold nut worth 3
@@ -169,6 +172,11 @@ public class TaskTests : World
 		Send("GrabbedNut", 1, 1);
 		Assert.Equal(new[] { 100f, 0f, 100f / 3f }, progress());
 		Assert.False(Active(1));
+		tasks.SetActiveRecursively(false);		// off and on again while the time limit counts
+		tasks.SetActiveRecursively(true);
+		Host.Advance(1.2f);
+		Send("GrabbedNut", 1, 1);
+		Assert.Equal(100f / 3f, Progress(3));
 	}
 
 	[Fact]
@@ -185,6 +193,8 @@ public class TaskTests : World
 		Send("GrabbedNut", 1, 1);
 		Send("GrabbedNut", 1, 1);
 		Assert.Equal(new[] { 70f, 30f, 70f }, flyTo(70f));
+		Send("TaskNeedsRefresh", 3);		// read again, as after an achievement sync
+		Assert.Equal(80f, flyTo(80f)[2]);
 		Assert.Equal(new[] { 100f, 100f, 100f }, flyTo(250f));
 		Assert.False(Active(1) || Active(2) || Active(3));
 	}

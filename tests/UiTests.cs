@@ -152,6 +152,7 @@ public class UiTests : World
 		Messenger.AddListener(new GameObject("Ear"), "GoalCompleteButtonPressed", () => pressed.Add("pressed"));
 		button(1, true);
 		button(5, false);
+		button(3, false);		// hidden, with the index of a visible one
 		UIButton high = button(3, true);
 		Host.SetKey(KeyCode.Escape, true);
 		Host.Frame();
@@ -182,7 +183,7 @@ public class UiTests : World
 	public void FullScreenAd_ShownAfterTheTransitionPanel_CompletesWhenDismissed()
 	{
 		int[] done = Hear("InterstitialAdComplete");
-		Make<MobclixManager>(m =>
+		MobclixManager ad = Make<MobclixManager>(m =>
 		{
 			m.m_AdType = MobclixManager.AdTypes.FULL_SCREEN;
 			m.m_TransitionPanelDuration = 0.5f;
@@ -201,6 +202,12 @@ public class UiTests : World
 		Host.Advance(1.5f);
 		Assert.False(Shown("Ad-Transition"));
 		Assert.Equal(1, done[0]);
+		Send("ShowInterstitialAd");
+		Host.Advance(1.1f);
+		Assert.True(MobclixAndroid.FullScreenAdShowing);
+		ad.OnFullScreenAdFailed("lost");		// the ad service reports it could not show it
+		Host.Advance(0.4f);		// the panel goes, before the ad would have ended
+		Assert.Equal(2, done[0]);
 	}
 
 	[Fact]

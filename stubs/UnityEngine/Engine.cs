@@ -462,6 +462,14 @@ namespace UnityEngine
 			return co;
 		}
 
+		internal static void StopCoroutines(MonoBehaviour mb)
+		{
+			foreach (Coroutine co in s_Coroutines)
+			{
+				if (ReferenceEquals(co.m_Owner, mb)) co.m_Done = true;
+			}
+		}
+
 		// Runs the coroutine up to its next yield and records what it waits for.
 		static void Step(Coroutine co)
 		{

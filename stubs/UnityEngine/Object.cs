@@ -118,6 +118,7 @@ namespace UnityEngine
 		public void CancelInvoke() { Engine.CancelInvokes(this); }
 		public bool IsInvoking() { return Engine.HasInvokes(this); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
 	public sealed class Coroutine
