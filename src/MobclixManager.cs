@@ -255,7 +255,12 @@ public class MobclixManager : MonoBehaviour
 
 		OnBannerFinished();
 	}
+	#endregion
 
+	// ----------------------------------------
+	// OnBannerLoadFailed
+	// ----------------------------------------
+	#region ON_BANNER_LOAD_FAILED
 	public void OnBannerLoadFailed(string error) 
 	{
 		// A failed load is no longer pending, so later shows and forced refreshes go ahead.
@@ -465,8 +470,8 @@ public class MobclixManager : MonoBehaviour
 	#region CREATE_BANNER
 	protected void CreateBanner() 
 	{
-		// Only the first instance creates the native banner and hooks the load event; later ones
-		// reuse it.
+		// Only the first instance creates the native banner and hooks the load and fail events;
+		// later ones reuse it.
 		if (!s_BannerCreated)
 		{
 			MobclixAndroidManager.adDidLoadEvent 	+= OnAdDidLoadEvent;
