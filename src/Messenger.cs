@@ -40,7 +40,7 @@ public static class Messenger<Type1, Type2>
 
     public static bool Broadcast(UnityEngine.GameObject GameObject, string EventName, ref Type1 Argument1, ref Type2 Argument2, bool IgnoreChildren = false)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         // Lookup is by exact object; a listener on a parent does not receive events aimed at its
         // child.
@@ -56,7 +56,7 @@ public static class Messenger<Type1, Type2>
                 // Arguments pass by ref, so a handler's change is seen by later handlers, by the
                 // recursive child calls and by the caller.
                 TempHandler(ref Argument1, ref Argument2);
-                bAsBroadcast = true;
+                bWasBroadcast = true;
             }
             else
             {
@@ -79,12 +79,12 @@ public static class Messenger<Type1, Type2>
 
         // True only if this object itself had a handler; a hit on a child does not change the
         // result.
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
     public static bool BroadcastToAllListeners(string EventName, ref Type1 Argument1, ref Type2 Argument2)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         ArrayList UberHandlers = null;
 
@@ -100,9 +100,9 @@ public static class Messenger<Type1, Type2>
             {
                 UberHandler(ref Argument1, ref Argument2);
             }
-            bAsBroadcast = true;
+            bWasBroadcast = true;
         }
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
 }
@@ -137,7 +137,7 @@ public static class Messenger<Type1, Type2, Type3>
 
     public static bool Broadcast(UnityEngine.GameObject GameObject, string EventName, ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         KeyValuePair<UnityEngine.GameObject, int> EventKey = new KeyValuePair<UnityEngine.GameObject, int>(GameObject, EventName.GetHashCode());
         Delegate MatchingHandler;
@@ -147,7 +147,7 @@ public static class Messenger<Type1, Type2, Type3>
             if (TempHandler != null)
             {
                 TempHandler(ref Argument1, ref Argument2, ref Argument3);
-                bAsBroadcast = true;
+                bWasBroadcast = true;
             }
             else
             {
@@ -161,12 +161,12 @@ public static class Messenger<Type1, Type2, Type3>
             Broadcast(Child.gameObject, EventName, ref Argument1, ref Argument2, ref Argument3);
         }
 
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
     public static bool BroadcastToAllListeners(string EventName, ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         ArrayList UberHandlers = null;
 
@@ -178,9 +178,9 @@ public static class Messenger<Type1, Type2, Type3>
             {
                 UberHandler(ref Argument1, ref Argument2, ref Argument3);
             }
-            bAsBroadcast = true;
+            bWasBroadcast = true;
         }
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
 }
@@ -214,7 +214,7 @@ public static class Messenger<Type1, Type2, Type3, Type4>
 
     public static bool Broadcast(UnityEngine.GameObject GameObject, string EventName, ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3, ref Type4 Argument4)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         KeyValuePair<UnityEngine.GameObject, int> EventKey = new KeyValuePair<UnityEngine.GameObject, int>(GameObject, EventName.GetHashCode());
         Delegate MatchingHandler;
@@ -224,7 +224,7 @@ public static class Messenger<Type1, Type2, Type3, Type4>
             if (TempHandler != null)
             {
                 TempHandler(ref Argument1, ref Argument2, ref Argument3, ref Argument4);
-                bAsBroadcast = true;
+                bWasBroadcast = true;
             }
             else
             {
@@ -238,12 +238,12 @@ public static class Messenger<Type1, Type2, Type3, Type4>
             Broadcast(Child.gameObject, EventName, ref Argument1, ref Argument2, ref Argument3, ref Argument4);
         }
 
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
     public static bool BroadcastToAllListeners(string EventName, ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3, ref Type4 Argument4)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         ArrayList UberHandlers = null;
 
@@ -255,9 +255,9 @@ public static class Messenger<Type1, Type2, Type3, Type4>
             {
                 UberHandler(ref Argument1, ref Argument2, ref Argument3, ref Argument4);
             }
-            bAsBroadcast = true;
+            bWasBroadcast = true;
         }
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
 }
@@ -291,7 +291,7 @@ public static class Messenger<Type1, Type2, Type3, Type4, Type5>
 
     public static bool Broadcast(UnityEngine.GameObject GameObject, string EventName, ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3, ref Type4 Argument4, ref Type5 Argument5)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         KeyValuePair<UnityEngine.GameObject, int> EventKey = new KeyValuePair<UnityEngine.GameObject, int>(GameObject, EventName.GetHashCode());
         Delegate MatchingHandler;
@@ -301,7 +301,7 @@ public static class Messenger<Type1, Type2, Type3, Type4, Type5>
             if (TempHandler != null)
             {
                 TempHandler(ref Argument1, ref Argument2, ref Argument3, ref Argument4, ref Argument5);
-                bAsBroadcast = true;
+                bWasBroadcast = true;
             }
             else
             {
@@ -315,12 +315,12 @@ public static class Messenger<Type1, Type2, Type3, Type4, Type5>
             Broadcast(Child.gameObject, EventName, ref Argument1, ref Argument2, ref Argument3, ref Argument4, ref Argument5);
         }
 
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
     public static bool BroadcastToAllListeners(string EventName, ref Type1 Argument1, ref Type2 Argument2, ref Type3 Argument3, ref Type4 Argument4, ref Type5 Argument5)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         ArrayList UberHandlers = null;
 
@@ -332,9 +332,9 @@ public static class Messenger<Type1, Type2, Type3, Type4, Type5>
             {
                 UberHandler(ref Argument1, ref Argument2, ref Argument3, ref Argument4, ref Argument5);
             }
-            bAsBroadcast = true;
+            bWasBroadcast = true;
         }
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
 }

@@ -32,7 +32,7 @@ public static class Messenger
     /// </summary>
     public static bool Broadcast(UnityEngine.GameObject GameObject, string EventName, bool IgnoreChildren = false)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         KeyValuePair<UnityEngine.GameObject, int> EventKey = new KeyValuePair<UnityEngine.GameObject, int>(GameObject, EventName.GetHashCode());
         Delegate MatchingHandler;
@@ -42,7 +42,7 @@ public static class Messenger
             if (TempHandler != null)
             {
                 TempHandler();
-                bAsBroadcast = true;
+                bWasBroadcast = true;
             }
             else
             {
@@ -59,7 +59,7 @@ public static class Messenger
         }
 
         // True only if this object itself had a handler.
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
     /// <summary>
@@ -67,7 +67,7 @@ public static class Messenger
     /// </summary>
     public static bool BroadcastToAllListeners(string EventName)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         ArrayList UberHandlers = null;
 
@@ -79,9 +79,9 @@ public static class Messenger
             {
                 UberHandler();
             }
-            bAsBroadcast = true;
+            bWasBroadcast = true;
         }
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
 }
@@ -112,7 +112,7 @@ public static class Messenger<Type1>
     /// </summary>
     public static bool Broadcast(UnityEngine.GameObject GameObject, string EventName, ref Type1 Argument1, bool IgnoreChildren = false)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         KeyValuePair<UnityEngine.GameObject, int> EventKey = new KeyValuePair<UnityEngine.GameObject, int>(GameObject, EventName.GetHashCode());
         Delegate MatchingHandler;
@@ -122,7 +122,7 @@ public static class Messenger<Type1>
             if (TempHandler != null)
             {
                 TempHandler(ref Argument1);
-                bAsBroadcast = true;
+                bWasBroadcast = true;
             }
             else
             {
@@ -139,7 +139,7 @@ public static class Messenger<Type1>
         }
 
         // True only if this object itself had a handler.
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
     /// <summary>
@@ -147,7 +147,7 @@ public static class Messenger<Type1>
     /// </summary>
     public static bool BroadcastToAllListeners(string EventName, ref Type1 Argument1)
     {
-        bool bAsBroadcast = false;
+        bool bWasBroadcast = false;
 
         ArrayList UberHandlers = null;
 
@@ -159,9 +159,9 @@ public static class Messenger<Type1>
             {
                 UberHandler(ref Argument1);
             }
-            bAsBroadcast = true;
+            bWasBroadcast = true;
         }
-        return bAsBroadcast;
+        return bWasBroadcast;
     }
 
 }
