@@ -82,16 +82,16 @@ public class PlayerRankListener : MonoBehaviour {
     {
         // Walks the ranks, subtracting each requirement, until one is not yet met. With
         // requirements 10, 20 and a score of 15, the result is the second rank with progress 5.
-        int numForscore = curScore;
+        int remainingScore = curScore;
         for (int i = 0; i < _ranks.Length; ++i)
         {
-            if (numForscore < _ranks[i].requiredScore)
+            if (remainingScore < _ranks[i].requiredScore)
             {
-                progressIntoRank = numForscore;
+                progressIntoRank = remainingScore;
                 rank = _ranks[i];
                 return;
             }
-            numForscore -= _ranks[i].requiredScore;
+            remainingScore -= _ranks[i].requiredScore;
         }
         // When every rank is met, this reports the last rank as full. With no ranks, rank and
         // progress are left as the caller passed them.
@@ -142,7 +142,7 @@ public class PlayerRankListener : MonoBehaviour {
         // The saved rank is the number of ranks already rewarded, and it counts up from index 0.
         int curRank = 0;
         Messenger<int>.BroadcastToAllListeners("GetSavedRank", ref curRank);
-        int orignalRank = curRank;
+        int originalRank = curRank;
 
         int rankTotal = 0;
         for (int i = 0; i < _ranks.Length; ++i)
@@ -162,7 +162,7 @@ public class PlayerRankListener : MonoBehaviour {
             }
         }
         // The save is only written when at least one new rank was paid.
-        if (curRank != orignalRank)
+        if (curRank != originalRank)
         {
             Messenger<int>.BroadcastToAllListeners("SetSavedRank", ref curRank);
         }
