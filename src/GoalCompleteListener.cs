@@ -133,8 +133,8 @@ public class GoalCompleteListener : MonoBehaviour
 		Messenger<int,PlayerRankListener.SRank,int>.BroadcastToAllListeners( "GetNextRank", ref scoreAfterComplete, ref rankAfter, ref progressIntoAfter );
 		
 		// update progress bar...
-        _currentProgressBarVal = ((float)rankBefore.requiredScore > 0.0f) ? (float)progressIntoBefore / (float)rankBefore.requiredScore : 0.0f;
-        _desiredProgressBarVal = ((float)rankAfter.requiredScore > 0.0f) ? (float)progressIntoAfter / (float)rankAfter.requiredScore : 0.0f;
+        _currentProgressBarVal = (rankBefore.requiredScore > 0) ? (float)progressIntoBefore / rankBefore.requiredScore : 0.0f;
+        _desiredProgressBarVal = (rankAfter.requiredScore > 0) ? (float)progressIntoAfter / rankAfter.requiredScore : 0.0f;
         
         // A level up is detected only by a change in rank name.
         bool leveledUp = rankBefore.name != rankAfter.name;

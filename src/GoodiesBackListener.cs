@@ -13,7 +13,7 @@ public class GoodiesBackListener : MonoBehaviour
 		GameObject waitingPanelForTransition = GameObject.Find(m_WaitingPanelName);
 		if(null != waitingPanelForTransition)
 		{
-			UIPanel currentPanel = GameObject.Find(m_WaitingPanelName).GetComponent<UIPanel>();
+			UIPanel currentPanel = waitingPanelForTransition.GetComponent<UIPanel>();
 			if( null != currentPanel ){
 				currentPanel.Dismiss();
 			}

@@ -57,10 +57,9 @@ public class MagnetPowerupListener : MonoBehaviour
 		_magnetObj = GameObject.Instantiate(prefabToUse) as GameObject;
 
 		Transform magnetTransform = _magnetObj.transform;
-		Transform pt = transform;
-		magnetTransform.position = pt.position;
+		magnetTransform.position = transform.position;
 		// The magnet is parented at this object's position, so it follows the player.
-		magnetTransform.parent = pt;
+		magnetTransform.parent = transform;
 
 		if(null != _magnetUseEffect)
 		{

@@ -65,7 +65,7 @@ public class OwlController : MonoBehaviour
 	#region MONOBEHAVIOUR_CODE
 	private void Awake() 
 	{
-		_animation		= (Animation)GetComponentInChildren(typeof(Animation));
+		_animation		= GetComponentInChildren<Animation>();
 		_transform		= transform;
 
 		Vector3 pos		= _transform.position;
@@ -198,8 +198,6 @@ public class OwlController : MonoBehaviour
 	private void OwlCharge() 
 	{
 		_owlState		= OwlState.READY;
-
-		float timeForReadyToDash = _owlTimeFromChargeToDash;
 		
 		if (null != _animation)
 		{
@@ -216,7 +214,7 @@ public class OwlController : MonoBehaviour
 			BasicEffect.PlayEffect(this.gameObject, _owlEffectOnHeadShake);
 		}
 		
-		_owlSpawnTime	= timeForReadyToDash;
+		_owlSpawnTime	= _owlTimeFromChargeToDash;
 	}
 	
 	private void OwlDash() 

@@ -316,14 +316,10 @@ public class PlayerController : MonoBehaviour {
                    
                     if(false == Utilities.AreFloatsEqual(horz, 0.0f))
                     {
-                        float minRange = -iPhoneAccelerometerMinMax;
-                        float maxRange = iPhoneAccelerometerMinMax;
-                        
-                        float newHorz = Mathf.Clamp(horz, minRange, maxRange);
+                        float newHorz = Mathf.Clamp(horz, -iPhoneAccelerometerMinMax, iPhoneAccelerometerMinMax);
 
                         // Smooth the value out
-                        float smoothed = Mathf.SmoothStep( _iPhoneTiltSmoothed, newHorz, 10.0f * Time.fixedDeltaTime );
-                        _iPhoneTiltSmoothed = smoothed;
+                        _iPhoneTiltSmoothed = Mathf.SmoothStep( _iPhoneTiltSmoothed, newHorz, 10.0f * Time.fixedDeltaTime );
 
                         // Scales to -1..1. For example, a smoothed tilt of 0.15 gives 0.5.
                         HorzAxis = _iPhoneTiltSmoothed * (1.0f/iPhoneAccelerometerMinMax);

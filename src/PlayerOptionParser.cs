@@ -208,7 +208,7 @@ public class PlayerOptionParser
                         {
                             // don't delete children - we need them! but replace the parent's state
                             NewOptionValue.m_Children = TestOption.m_Children;
-                            m_PlayerOptions[OptionID] = NewOptionValue;;
+                            m_PlayerOptions[OptionID] = NewOptionValue;
                         }
                         else
                         {
@@ -230,11 +230,11 @@ public class PlayerOptionParser
         // Matches true, t, yes, 1 and y in any case; anything else is false. A null input throws.
         InputString = InputString.ToLower();
         
-        if (Convert.ToString(InputString) == "true" ||
-            Convert.ToString(InputString) == "t" ||
-            Convert.ToString(InputString) == "yes" ||
-            Convert.ToString(InputString) == "1" ||
-            Convert.ToString(InputString) == "y")
+        if (InputString == "true" ||
+            InputString == "t" ||
+            InputString == "yes" ||
+            InputString == "1" ||
+            InputString == "y")
         {
             return true;
         }
