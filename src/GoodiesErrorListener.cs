@@ -5,7 +5,7 @@ public class GoodiesErrorListener : MonoBehaviour
 	public UIPanel			m_ErrorPanel = null;
 
 	private UIPanelManager  m_MyPanelManager;
-	private int				m_PreviousPanelIndex = -1;				// Previous I used to return back to that screen after the callout is closed.
+	private int				m_PreviousPanelIndex = -1;				// Previous index, used to return back to that screen after the callout is closed.
 
 
 	void Awake()

@@ -88,7 +88,7 @@ public class RandomRotation : MonoBehaviour
         // Uses real elapsed time between steps, so the spin speed stays the same even though steps
         // come about every 0.0333 s.
         float lastTime = Time.time;
-        while (1 == 1)
+        while (true)
         {
             float thisTime = Time.time;
             float deltaTime = thisTime - lastTime;
