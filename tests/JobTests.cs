@@ -1,4 +1,4 @@
-// One short test a job (jobs.md J1-J22), through the game's scripts as the start's scenes join them.
+// One short test a job, through the game's scripts as the start's scenes join them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,7 +39,7 @@ public class JobTests : World
 	static string Label(string panel) { return Go(panel).transform.Find("Label").GetComponent<SpriteText>().Text; }
 
 	[Fact]
-	public void J01_RunStarts_WorldScrollsSpawnsAndSpeedsUp()
+	public void RunStarts_WorldScrollsSpawnsAndSpeedsUp()
 	{
 		Play();
 		Player.GetComponent<CharacterController>().enabled = false;		// a flight that hits nothing
@@ -65,7 +65,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J02_Steering_TiltAndTouchMoveTheSquirrelWithinTheLanes()
+	public void Steering_TiltAndTouchMoveTheSquirrelWithinTheLanes()
 	{
 		Play();
 		Clear();
@@ -83,7 +83,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J03_GrabbingNuts_CountedByTypeAndSavedWhenTheWorldPauses()
+	public void GrabbingNuts_CountedByTypeAndSavedWhenTheWorldPauses()
 	{
 		Play();
 		Clear();
@@ -112,7 +112,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J04_SpecialNutsAndMagnet_BoostWobbleAndPull()
+	public void SpecialNutsAndMagnet_BoostWobbleAndPull()
 	{
 		Play();
 		Clear();
@@ -139,7 +139,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J05_Crash_PausesPlaysCrashThenGameOverGoalsAdAndEndOfRound()
+	public void Crash_PausesPlaysCrashThenGameOverGoalsAdAndEndOfRound()
 	{
 		Play();
 		Clear();
@@ -166,7 +166,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J06_BreakThrough_HelmetOnceAndHeadStartDestroyObstacles()
+	public void BreakThrough_HelmetOnceAndHeadStartDestroyObstacles()
 	{
 		Play();
 		Clear();
@@ -192,7 +192,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J07_NearMissesAndGodRays_ReachTheirGoalCounters()
+	public void NearMissesAndGodRays_ReachTheirGoalCounters()
 	{
 		Load();
 		int trees = Goal<TaskTreesBrushed>(), rays = Goal<TaskGodRaysTouched>(), owls = Goal<TaskOwlsBrushed>();
@@ -214,7 +214,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J08_Items_ListedUsedAndHeadStartLeavesAfter150m()
+	public void Items_ListedUsedAndHeadStartLeavesAfter150m()
 	{
 		Load();
 		Send("AddOption", 110, 1);
@@ -241,7 +241,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J09_Goals_ShownAdvancedCompletedMidRunAndReplacedAtGameOver()
+	public void Goals_ShownAdvancedCompletedMidRunAndReplacedAtGameOver()
 	{
 		Load();
 		int nuts = Goal<TaskNutsCollected>(t => t.m_Type == 0 && Task(t.m_Task).type == GOAL);
@@ -274,7 +274,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J10_Ranks_RewardPaidOnceAndGoalPanelAnimatesTheRankUp()
+	public void Ranks_RewardPaidOnceAndGoalPanelAnimatesTheRankUp()
 	{
 		Play();
 		Clear();
@@ -299,7 +299,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J11_Achievements_ActiveAfterSignInAndReportedToBothServices()
+	public void Achievements_ActiveAfterSignInAndReportedToBothServices()
 	{
 		Play();
 		Clear();
@@ -320,7 +320,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J12_LifetimeStats_SavedAcrossRunsAndListedInTheStore()
+	public void LifetimeStats_SavedAcrossRunsAndListedInTheStore()
 	{
 		Play();
 		Clear();
@@ -348,7 +348,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J13_ShopList_ShowsOptionsWithIconsPricesOwnedStateAndCounts()
+	public void ShopList_ShowsOptionsWithIconsPricesOwnedStateAndCounts()
 	{
 		Play();
 		Send("AddOption", 110, 3);
@@ -381,7 +381,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J14_BuyingWithNuts_ChargesAddsSavesOrPromptsForMoreNuts()
+	public void BuyingWithNuts_ChargesAddsSavesOrPromptsForMoreNuts()
 	{
 		Play();
 		Send("SetSavedRank", 99);		// every rank paid: no rewards in between
@@ -410,7 +410,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J15_Outfits_WornSavedAndTheDefaultPutsTheSkinBack()
+	public void Outfits_WornSavedAndTheDefaultPutsTheSkinBack()
 	{
 		Play();
 		Send("AddOption", 205, 1);
@@ -438,7 +438,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J16_NutPacks_PurchaseAnswersUnpaid_NotConnectedAndNoNuts()
+	public void NutPacks_PurchaseAnswersUnpaid_NotConnectedAndNoNuts()
 	{
 		Play();
 		OpenShop();
@@ -457,7 +457,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J17_ShopNavigation_LoadingBackTabsPromptErrorAndEscape()
+	public void ShopNavigation_LoadingBackTabsPromptErrorAndEscape()
 	{
 		Load();
 		int visits = Goal<TaskOpenandCloseStore>();
@@ -496,7 +496,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J18_Ads_InterstitialAfterGameOverHidesTheHudAndEnds()
+	public void Ads_InterstitialAfterGameOverHidesTheHudAndEnds()
 	{
 		Play();
 		Clear();
@@ -527,7 +527,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J19_SocialAndAnalytics_EventsDashboardsConversionAndRatePrompt()
+	public void SocialAndAnalytics_EventsDashboardsConversionAndRatePrompt()
 	{
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
@@ -570,7 +570,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J20_DeviceSettings_OrientationAnalyticsExcluderStoreVersionPersistence()
+	public void DeviceSettings_OrientationAnalyticsExcluderStoreVersionPersistence()
 	{
 		Play(1f);
 		Host.SetDeviceOrientation(DeviceOrientation.LandscapeRight);
@@ -600,7 +600,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J21_GaugesAndTimers_FormatEffectsAndFade()
+	public void GaugesAndTimers_FormatEffectsAndFade()
 	{
 		BasicEffect up = Host.NewPrefab("FX-Up").AddComponent<BasicEffect>();
 		UIGaugeNumber number = Make<UIGaugeNumber>(g => { g.m_HideWhenStatic = true; g.m_IncreaseEffect = up; });
@@ -624,7 +624,7 @@ public class JobTests : World
 	}
 
 	[Fact]
-	public void J22_EffectsAndDecoration_ChannelsSpinMaterialsScrollAnimationsPointers()
+	public void EffectsAndDecoration_ChannelsSpinMaterialsScrollAnimationsPointers()
 	{
 		Play();
 		Clear();
